@@ -76,7 +76,7 @@ namespace ObneRa {
             // the same frame so no frame is lost.
             if ((CurrentSequenceIndex == -1) || SequenceBlocks.ToArray()[CurrentSequenceIndex].Done) {
                 // With an empty block list, -1 equals Count - 1, so a non-looping chain is marked
-                // Done and the index stays -1 for the lookup below.
+                // Done and returns before the lookup below.
                 if (CurrentSequenceIndex == SequenceBlocks.Count - 1) {
                     if (Looping) {
                         foreach (SequenceBlock block in SequenceBlocks) {
@@ -95,6 +95,7 @@ namespace ObneRa {
                     }
                     else {
                         Done = true;
+                        return;
                     }
                 }
                 else {
