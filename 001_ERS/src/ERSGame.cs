@@ -35,6 +35,7 @@ namespace ERS
             // real elapsed time, so timing code must scale by it.
             this.IsFixedTimeStep    = false;
             graphics                = new GraphicsDeviceManager(this);
+            graphics.PreparingDeviceSettings += graphics_PreparingDeviceSettings;
 
             graphics.PreferredBackBufferWidth   = 1280;
             graphics.PreferredBackBufferHeight  = 720;

@@ -10,7 +10,6 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.GamerServices;
 
-using ERSDataXBox;
 ////////////////////////////////////////////////////////////////////////
 namespace ERS.Components.Avatar
 {

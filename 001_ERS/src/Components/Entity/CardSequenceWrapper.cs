@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.Content;
 
 using ObneRa;
 
-using ERS.Components.Rendering;
 using ERS.Components.Screens.Gameplay;
 #endregion
 

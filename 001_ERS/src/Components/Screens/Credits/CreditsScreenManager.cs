@@ -8,7 +8,6 @@
     using ObneRa;
 
     using ERS.Components.Entity;
-    using ERS.Components.Rendering;
 #endregion
 
 namespace ERS.Components.Screens.Credits

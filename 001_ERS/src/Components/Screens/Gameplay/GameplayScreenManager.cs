@@ -5,11 +5,9 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Content;
-using GameStateManagement;
 
 using ERS.Components.Avatar;
 using ERS.Components.Entity;
-using ERSDataXBox;
 using ObneRa;
 
 namespace ERS.Components.Screens.Gameplay

@@ -10,10 +10,6 @@ using ObneRa;
 
 using ERS.Components.Entity;
 using ERS.Components.Input;
-using ERS.Enums;
-using ERS.Components.Utility;
-using ERS.Rules;
-using ERS.Components.Sequences;
 
 namespace ERS.Components.Screens.Records {
 	public class RecordsScreenManager : ScreenComponentManager {

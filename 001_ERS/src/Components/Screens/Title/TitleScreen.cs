@@ -5,11 +5,8 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Media;
 
-using ERS.Components.Utility;
 using ERS.Components.Entity;
 using ERS.Components.Input;
-using ERS.Components.Debug;
-using ERS.Enums;
 using ObneRa;
 
 namespace ERS.Components.Screens.Title {

@@ -5,8 +5,6 @@ using ERS.Components;
 using ERS.Components.Input;
 using ERS.Components.Screens.Title;
 using ERS.Components.Entity;
-using ERS.Components.Screens.Leaderboard;
-using ERS.Components.Screens.PreMatch;
 
 namespace ERS.Components.Screens.Trial
 {

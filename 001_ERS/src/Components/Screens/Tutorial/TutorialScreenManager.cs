@@ -11,7 +11,6 @@ using ObneRa;
 
 using ERS.Components.Entity;
 using ERS.Components.Screens.Gameplay;
-using ERS.Controller;
 
 namespace ERS.Components.Screens.Tutorial
 {
