@@ -14,10 +14,9 @@ namespace ERS.Tests
         [Fact]
         public void SoundBanksHoldEveryCueTheGamePlaysAndTheGlobalCategory()
         {
-            SoundComponent sound = new SoundComponent(null);
-            sound.Initialize();
-            try
+            using (GameHarness game = new GameHarness())
             {
+                SoundComponent sound = GameData.Sound;
                 string[] cues = typeof(SoundComponent).GetFields(BindingFlags.Public | BindingFlags.Static)
                     .Where(field => field.Name.StartsWith("SFX_") && field.Name != "SFX_AUDIO_CATEGORY")
                     .Select(field => (string)field.GetValue(null)).ToArray();
@@ -28,11 +27,7 @@ namespace ERS.Tests
                 }
                 sound.AudioEngine.GetCategory(SoundComponent.SFX_AUDIO_CATEGORY).SetVolume(0.5f);
                 sound.PlaySoundEffect(SoundComponent.SFX_CHEER);
-                sound.Update(new Microsoft.Xna.Framework.GameTime());
-            }
-            finally
-            {
-                sound.Dispose();
+                game.Frame();
             }
         }
     }

@@ -5,15 +5,20 @@ using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.GamerServices;
+using ERS.Components.Entity;
 using ERS.Components.Input;
+using ERS.Components.Screens.Logo;
+using ERS.Components.Screens.Title;
+using ERS.Components.Screens.Trial;
 using Xunit;
 
 namespace ERS.Tests
 {
     /// <summary>
     /// The real game, stepped frame by frame with RunOneFrame. Each frame counts as a fixed 50 ms
-    /// of game time, so waits do not depend on how fast this machine draws. The pads are pressed
-    /// through the program's own InputState path in place of the hardware reader.
+    /// of game time, so waits do not depend on how fast this machine draws, and one frame in
+    /// eight is drawn, since drawing takes nearly all of a frame's time here. The pads are
+    /// pressed through the program's own InputState path in place of the hardware reader.
     /// </summary>
     public sealed class GameHarness : IDisposable
     {
@@ -21,9 +26,16 @@ namespace ERS.Tests
 
         private sealed class SteppedGame : ERSGame
         {
+            private int frames = 0;
+
             protected override void Update(GameTime gameTime)
             {
                 base.Update(new GameTime(gameTime.TotalGameTime, TimeSpan.FromMilliseconds(FRAME_MILLISECONDS)));
+            }
+
+            protected override bool BeginDraw()
+            {
+                return (frames++ % 8 == 0) && base.BeginDraw();
             }
         }
 
@@ -84,6 +96,26 @@ namespace ERS.Tests
             Frame();
             state.SetPress(false);
             Frame();
+        }
+
+        /// <summary>
+        /// Waits until the screen's manager takes input, then presses the key.
+        /// </summary>
+        public void PressWhenReady<TManager>(Func<VirtualPadState, InputState> key, PlayerIndex pad = PlayerIndex.One)
+            where TManager : ScreenComponentManager
+        {
+            Until(() => Find<TManager>() != null && Find<TManager>().TransitionState == TransitionStateType.Ready);
+            Press(key, pad);
+        }
+
+        /// <summary>
+        /// Skips the logo with A on pad One and leaves the trial notice, as a player does.
+        /// </summary>
+        public void ToTitle()
+        {
+            PressWhenReady<LogoScreenManager>(pad => pad.Buttons.A);
+            PressWhenReady<TrialScreenManager>(pad => pad.Buttons.A);
+            Until(() => Find<TitleScreenManager>() != null && Find<TitleScreenManager>().TransitionState == TransitionStateType.Ready);
         }
 
         public void Dispose()
