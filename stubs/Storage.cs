@@ -1,6 +1,7 @@
 // Working replacement for Microsoft.Xna.Framework.Storage, which exists only on the Xbox 360.
-// The one storage device is a folder, SavedGames, beside the game, and each container is a
-// folder inside it, so save files are really written and read.
+// The one storage device is a folder, SavedGames beside the game or the folder that the setting
+// ERS_SAVED_GAMES names, and each container is a folder inside it, so save files are really
+// written and read.
 using System;
 using System.IO;
 using Microsoft.Xna.Framework.GamerServices;
@@ -40,7 +41,8 @@ namespace Microsoft.Xna.Framework.Storage
         /// </summary>
         public static IAsyncResult BeginShowSelector(AsyncCallback callback, object state)
         {
-            string root = Path.Combine(AppContext.BaseDirectory, "SavedGames");
+            string root = Environment.GetEnvironmentVariable("ERS_SAVED_GAMES")
+                ?? Path.Combine(AppContext.BaseDirectory, "SavedGames");
             Directory.CreateDirectory(root);
             StandInResult result = new StandInResult(state, new StorageDevice(root));
             if (callback != null)

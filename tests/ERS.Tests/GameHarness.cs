@@ -5,9 +5,14 @@ using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.GamerServices;
+using ObneRa;
 using ERS.Components.Entity;
 using ERS.Components.Input;
-using ERS.Components.Screens.Logo;
+using ERS.Components.Text;
+using ERS.Components.Screens.Gameplay;
+using LogoScreenManager = ERS.Components.Screens.Logo.LogoScreenManager;
+using ERS.Components.Screens.PlayerSelect;
+using ERS.Components.Screens.StageSelect;
 using ERS.Components.Screens.Title;
 using ERS.Components.Screens.Trial;
 using Xunit;
@@ -43,12 +48,13 @@ namespace ERS.Tests
 
         /// <summary>
         /// Starts the game on its first screen. Nothing is signed in and no save data is loaded;
-        /// the Guide answers trial, as the stand-in does for the program.
+        /// the Guide answers trial, as the stand-in does for the program, unless the test asks
+        /// for a bought copy.
         /// </summary>
-        public GameHarness()
+        public GameHarness(bool trial = true)
         {
             Gamer.SignedInGamers.Clear();
-            Guide.IsTrialMode = true;
+            Guide.IsTrialMode = trial;
             GameData.SaveData = null;
             // MonoGame 3.8.3 shuts its OpenAL controller down when a game is disposed but still
             // marks the sound system initialized, so a later game in the same process could play
@@ -116,6 +122,81 @@ namespace ERS.Tests
             PressWhenReady<LogoScreenManager>(pad => pad.Buttons.A);
             PressWhenReady<TrialScreenManager>(pad => pad.Buttons.A);
             Until(() => Find<TitleScreenManager>() != null && Find<TitleScreenManager>().TransitionState == TransitionStateType.Ready);
+        }
+
+        /// <summary>
+        /// From the title, pad One starts, joins and goes on to stage select.
+        /// </summary>
+        public void ToStageSelect()
+        {
+            ToTitle();
+            Press(pad => pad.Buttons.A);
+            PressWhenReady<PlayerSelectScreenManager>(pad => pad.Buttons.A);
+            Press(pad => pad.Buttons.A);
+            Until(() => Find<StageSelectScreenManager>() != null && Find<StageSelectScreenManager>().TransitionState == TransitionStateType.Ready);
+        }
+
+        /// <summary>
+        /// From stage select, Egypt is chosen and the match waits for its first turn.
+        /// </summary>
+        public GameplayScreenManager ToFirstTurn()
+        {
+            Press(pad => pad.Buttons.A);
+            Until(() => Find<GameplayScreenManager>() != null);
+            GameplayScreenManager match = Find<GameplayScreenManager>();
+            Until(() => match.ManagerState == ManagerStateType.Ready);
+            return match;
+        }
+
+        /// <summary>
+        /// A hand's size, as its meter shows it.
+        /// </summary>
+        public int Cards(PlayerIndex player)
+        {
+            return Meter("Sequences/Gameplay/Player" + ((int)player + 1) + "/MeterCard");
+        }
+
+        public int PileCards()
+        {
+            return Meter("Sequences/Gameplay/Cards/MeterCard");
+        }
+
+        private int Meter(string asset)
+        {
+            return Game.Content.Load<SequenceEntity>(asset).SequenceChainDictionary.First().Value.SequenceBlocks[0].Clones;
+        }
+
+        /// <summary>
+        /// The button a player must press for the QTE button on show.
+        /// </summary>
+        public static Func<VirtualPadState, InputState> QTEButton(int button)
+        {
+            if (button == GameplayScreenManager.X_BUTTON) return pad => pad.Buttons.X;
+            if (button == GameplayScreenManager.Y_BUTTON) return pad => pad.Buttons.Y;
+            if (button == GameplayScreenManager.B_BUTTON) return pad => pad.Buttons.B;
+            return pad => pad.Buttons.A;
+        }
+
+        /// <summary>
+        /// The texts the current screen's text bars show.
+        /// </summary>
+        public string[] Texts()
+        {
+            FieldInfo text = typeof(AnimatingText).GetField("text", BindingFlags.NonPublic | BindingFlags.Instance);
+            return Find<ScreenComponentManager>().ScreenTextBars.Select(bar => (string)text.GetValue(bar.TextAnimation)).ToArray();
+        }
+
+        /// <summary>
+        /// Takes the current screen away so that a test can open another where a match or a
+        /// screen would.
+        /// </summary>
+        public void ClearScreens()
+        {
+            foreach (GameComponent screen in Game.Components.OfType<DrawableGameComponent>()
+                .Where(component => component.GetType().Namespace.StartsWith("ERS.Components.Screens")).ToList())
+            {
+                Game.Components.Remove(screen);
+            }
         }
 
         public void Dispose()
