@@ -108,7 +108,7 @@ namespace ERS.Components.Screens.Gameplay
                     // Every slot from One to Four is rewritten, including slots nobody is playing,
                     // so stale times, wins and streaks from an earlier round are cleared for all
                     // four players.
-                    for (PlayerIndex i = (PlayerIndex)0; i <= PlayerIndex.Three; i++)
+                    for (PlayerIndex i = (PlayerIndex)0; i <= PlayerIndex.Four; i++)
                     {
                         if (i != winner)
                         {
@@ -150,7 +150,7 @@ namespace ERS.Components.Screens.Gameplay
             {
                 // Rumble and the Start check run for all four pad slots, not just active ones, so
                 // a slot that is not being smashed has its rumble switched off every frame.
-                for (PlayerIndex index = (PlayerIndex)0; index <= PlayerIndex.Three; index++)
+                for (PlayerIndex index = (PlayerIndex)0; index <= PlayerIndex.Four; index++)
                 {
                     VirtualPadState state = GameData.Input.VirtualPadStates[index];
 
@@ -337,7 +337,7 @@ namespace ERS.Components.Screens.Gameplay
             // check for button pressing for all players not in claim
             if (gameplayScreenManager.ActiveQTEButton != -1)
             {
-                for (PlayerIndex index = (PlayerIndex)0; index <= PlayerIndex.Three; index++)
+                for (PlayerIndex index = (PlayerIndex)0; index <= PlayerIndex.Four; index++)
                 {
                     // Once a player has made a claim, that player's later input is ignored for the
                     // rest of this button.
