@@ -166,10 +166,13 @@ namespace ERS.Tests
                 Assert.Equal(0, game.PileCards());
                 Assert.Equal(PlayerIndex.One, match.CurrentPlayerIndex);
 
+                // B leaves the menu with Exit chosen; the next pause starts again on Resume.
                 game.Press(pad => pad.Buttons.Start);
                 Assert.Equal(ManagerStateType.Pause, match.ManagerState);
                 game.Press(pad => pad.DPad.Down);
-                game.Press(pad => pad.DPad.Up);
+                game.Press(pad => pad.Buttons.B);
+                Assert.Equal(ManagerStateType.Ready, match.ManagerState);
+                game.Press(pad => pad.Buttons.Start);
                 game.Press(pad => pad.Buttons.A);
                 Assert.Equal(ManagerStateType.Ready, match.ManagerState);
 

@@ -175,6 +175,8 @@ namespace ERS.Components.Screens.Gameplay
                     {
                         GameData.Sound.PlaySoundEffect("DeepBass");
                         gameplayScreenManager.PauseGame();
+                        // The menu opens with its brackets on Resume, so the choice starts there.
+                        selection = PauseSelectionType.Resume;
                     }
                 }
 
