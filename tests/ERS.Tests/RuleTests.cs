@@ -217,6 +217,9 @@ namespace ERS.Tests
                     }
                     Assert.NotEqual(string.Empty, game.Game.Content.Load<SequenceEntity>("Sequences/Storage/DeviceFullLabel").ActiveSequenceKey);
                     Assert.Null(game.Find<TitleScreen>());
+                    game.Press(pad => pad.DPad.Down);
+                    game.Press(pad => pad.Buttons.A);
+                    game.Until(() => game.Find<TitleScreen>() != null);
                 }
                 finally
                 {

@@ -532,10 +532,14 @@ namespace ERS.Components.Screens.Storage
             if (GameData.Storage.StorageDevice.FreeSpace < 64000f)
             {
                 // FreeSpace is in bytes. Below 64000 nothing is written and the operation stays
-                // incomplete. deviceFull then sends the next attempt back through the selector.
+                // incomplete: the screen goes back to the choice, and deviceFull sends the next
+                // attempt back through the selector.
                 storageScreenManager.ShowDeviceFull(true);
 
                 deviceFull = true;
+                selecting = false;
+                gameLoadRequested = false;
+                gameSaveRequested = false;
             }
             else
             { 
