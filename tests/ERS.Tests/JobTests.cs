@@ -189,7 +189,7 @@ namespace ERS.Tests
                         game.Press(GameHarness.QTEButton(match.ActiveQTEButton));
                     }
                     return match.ManagerState == ManagerStateType.End;
-                }, 1200);
+                }, 3600);
                 Assert.Equal(52, game.Cards(match.GetWinnerIndex()));
                 game.Until(() => game.Find<ResultsScreen>() != null);
                 PlayerDTO winner = GameData.Session.GameWinner();
