@@ -59,12 +59,7 @@ namespace Microsoft.Xna.Framework.GamerServices
         /// </summary>
         public static IAsyncResult BeginGetFromGamer(Gamer gamer, AsyncCallback callback, object state)
         {
-            StandInResult result = new StandInResult(state, new AvatarDescription(gamer.Gamertag.GetHashCode()));
-            if (callback != null)
-            {
-                callback(result);
-            }
-            return result;
+            return StandInResult.Complete(new AvatarDescription(gamer.Gamertag.GetHashCode()), callback, state);
         }
 
         public static AvatarDescription EndGetFromGamer(IAsyncResult result)
@@ -138,10 +133,24 @@ namespace Microsoft.Xna.Framework.GamerServices
     {
         private readonly ManualResetEvent waitHandle = new ManualResetEvent(true);
 
-        public StandInResult(object state, object value)
+        private StandInResult(object state, object value)
         {
             AsyncState = state;
             Value = value;
+        }
+
+        /// <summary>
+        /// The call finishes at once with its value, and the callback, if any, runs before it
+        /// returns.
+        /// </summary>
+        public static IAsyncResult Complete(object value, AsyncCallback callback, object state)
+        {
+            StandInResult result = new StandInResult(state, value);
+            if (callback != null)
+            {
+                callback(result);
+            }
+            return result;
         }
 
         public object Value { get; private set; }

@@ -44,12 +44,7 @@ namespace Microsoft.Xna.Framework.Storage
             string root = Environment.GetEnvironmentVariable("ERS_SAVED_GAMES")
                 ?? Path.Combine(AppContext.BaseDirectory, "SavedGames");
             Directory.CreateDirectory(root);
-            StandInResult result = new StandInResult(state, new StorageDevice(root));
-            if (callback != null)
-            {
-                callback(result);
-            }
-            return result;
+            return StandInResult.Complete(new StorageDevice(root), callback, state);
         }
 
         public static StorageDevice EndShowSelector(IAsyncResult result)
@@ -59,12 +54,7 @@ namespace Microsoft.Xna.Framework.Storage
 
         public IAsyncResult BeginOpenContainer(string displayName, AsyncCallback callback, object state)
         {
-            StandInResult result = new StandInResult(state, new StorageContainer(Path.Combine(root, displayName)));
-            if (callback != null)
-            {
-                callback(result);
-            }
-            return result;
+            return StandInResult.Complete(new StorageContainer(Path.Combine(root, displayName)), callback, state);
         }
 
         public StorageContainer EndOpenContainer(IAsyncResult result)

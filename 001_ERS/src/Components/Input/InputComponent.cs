@@ -33,23 +33,24 @@ namespace ERS.Components.Input
 
         public override void Update(GameTime gameTime)
         {
-            KeyboardState keys = Keyboard.GetState();
+            KeyboardState keyboard = Keyboard.GetState();
             for (PlayerIndex playerIndex = PlayerIndex.One; playerIndex <= PlayerIndex.Four; playerIndex++)
             {
                 GamePadState pad = GamePad.GetState(playerIndex);
                 VirtualPadState state = virtualPadStates[playerIndex];
-                bool keyboard = (playerIndex == PlayerIndex.One);
+                // Only pad One reads the keyboard; the other pads see no key held.
+                KeyboardState keys = (playerIndex == PlayerIndex.One) ? keyboard : new KeyboardState();
 
-                state.Buttons.A.SetPress(pad.Buttons.A == ButtonState.Pressed || (keyboard && keys.IsKeyDown(Keys.A)));
-                state.Buttons.B.SetPress(pad.Buttons.B == ButtonState.Pressed || (keyboard && keys.IsKeyDown(Keys.B)));
-                state.Buttons.X.SetPress(pad.Buttons.X == ButtonState.Pressed || (keyboard && keys.IsKeyDown(Keys.X)));
-                state.Buttons.Y.SetPress(pad.Buttons.Y == ButtonState.Pressed || (keyboard && keys.IsKeyDown(Keys.Y)));
-                state.Buttons.Start.SetPress(pad.Buttons.Start == ButtonState.Pressed || (keyboard && keys.IsKeyDown(Keys.Enter)));
+                state.Buttons.A.SetPress(pad.Buttons.A == ButtonState.Pressed || keys.IsKeyDown(Keys.A));
+                state.Buttons.B.SetPress(pad.Buttons.B == ButtonState.Pressed || keys.IsKeyDown(Keys.B));
+                state.Buttons.X.SetPress(pad.Buttons.X == ButtonState.Pressed || keys.IsKeyDown(Keys.X));
+                state.Buttons.Y.SetPress(pad.Buttons.Y == ButtonState.Pressed || keys.IsKeyDown(Keys.Y));
+                state.Buttons.Start.SetPress(pad.Buttons.Start == ButtonState.Pressed || keys.IsKeyDown(Keys.Enter));
 
-                state.DPad.Up.SetPress(pad.DPad.Up == ButtonState.Pressed || (keyboard && keys.IsKeyDown(Keys.Up)));
-                state.DPad.Down.SetPress(pad.DPad.Down == ButtonState.Pressed || (keyboard && keys.IsKeyDown(Keys.Down)));
-                state.DPad.Left.SetPress(pad.DPad.Left == ButtonState.Pressed || (keyboard && keys.IsKeyDown(Keys.Left)));
-                state.DPad.Right.SetPress(pad.DPad.Right == ButtonState.Pressed || (keyboard && keys.IsKeyDown(Keys.Right)));
+                state.DPad.Up.SetPress(pad.DPad.Up == ButtonState.Pressed || keys.IsKeyDown(Keys.Up));
+                state.DPad.Down.SetPress(pad.DPad.Down == ButtonState.Pressed || keys.IsKeyDown(Keys.Down));
+                state.DPad.Left.SetPress(pad.DPad.Left == ButtonState.Pressed || keys.IsKeyDown(Keys.Left));
+                state.DPad.Right.SetPress(pad.DPad.Right == ButtonState.Pressed || keys.IsKeyDown(Keys.Right));
 
                 SetStick(state.ThumbSticks.Left, pad.ThumbSticks.Left);
                 SetStick(state.ThumbSticks.Right, pad.ThumbSticks.Right);
