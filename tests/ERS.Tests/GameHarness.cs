@@ -80,6 +80,14 @@ namespace ERS.Tests
             Game.RunOneFrame();
         }
 
+        public void Frames(int count)
+        {
+            for (int i = 0; i < count; i++)
+            {
+                Frame();
+            }
+        }
+
         /// <summary>
         /// Steps frames until the condition holds, failing after the given seconds of game time.
         /// </summary>

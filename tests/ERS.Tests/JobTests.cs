@@ -128,10 +128,7 @@ namespace ERS.Tests
                 StageSelectScreenManager stages = game.Find<StageSelectScreenManager>();
                 game.Press(pad => pad.DPad.Down);
                 game.Press(pad => pad.Buttons.A);
-                for (int i = 0; i < 10; i++)
-                {
-                    game.Frame();
-                }
+                game.Frames(10);
                 Assert.Equal(TransitionStateType.Ready, stages.TransitionState);
 
                 game.Press(pad => pad.Buttons.B);
@@ -356,10 +353,7 @@ namespace ERS.Tests
                 }
                 game.Press(pad => pad.Buttons.A);
                 game.PressWhenReady<CreditsScreenManager>(pad => pad.Buttons.A);
-                for (int i = 0; i < 100; i++)
-                {
-                    game.Frame();
-                }
+                game.Frames(100);
                 Assert.NotNull(game.Find<CreditsScreen>());
                 game.Press(pad => pad.Buttons.B);
                 game.Until(() => game.Find<TitleScreen>() != null);

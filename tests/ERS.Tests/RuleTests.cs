@@ -211,10 +211,7 @@ namespace ERS.Tests
                     game.ClearScreens();
                     game.Game.Components.Add(new StorageScreen(game.Game, StorageScreenType.Save));
                     game.PressWhenReady<StorageScreenManager>(pad => pad.Buttons.A);
-                    for (int i = 0; i < 10; i++)
-                    {
-                        game.Frame();
-                    }
+                    game.Frames(10);
                     Assert.NotEqual(string.Empty, game.Game.Content.Load<SequenceEntity>("Sequences/Storage/DeviceFullLabel").ActiveSequenceKey);
                     Assert.Null(game.Find<TitleScreen>());
                     game.Press(pad => pad.DPad.Down);
@@ -238,10 +235,7 @@ namespace ERS.Tests
                 int free = explosion.FreeParticleCount;
                 explosion.AddParticles(Vector2.Zero);
                 Assert.True(explosion.FreeParticleCount < free);
-                for (int i = 0; i < 25; i++)
-                {
-                    game.Frame();
-                }
+                game.Frames(25);
                 Assert.Equal(free, explosion.FreeParticleCount);
                 explosion.AddParticles(Vector2.Zero);
                 Assert.True(explosion.FreeParticleCount < free);

@@ -87,10 +87,7 @@ namespace ERS.Tests
                 game.Game.Components.Add(Create(name, game.Game));
                 ScreenComponentManager manager = game.Find<ScreenComponentManager>();
                 Assert.NotNull(manager);
-                for (int i = 0; i < 5; i++)
-                {
-                    game.Frame();
-                }
+                game.Frames(5);
                 Assert.NotEmpty(manager.SequenceEntities);
                 Assert.NotNull(manager.Font);
             }
