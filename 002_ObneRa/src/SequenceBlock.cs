@@ -342,10 +342,13 @@ namespace ObneRa {
             interpolatedScale = baseScale;
             interpolatedColor = baseColor;
             shiftPosition = Vector2.Zero;
-            // Zero-time blocks stay Done, so they finish at once again rather than waiting for an
-            // update.
+            // Zero-time blocks stay Done, so they finish at once again on their target values
+            // rather than waiting for an update.
             if (targetTime != 0) {
                 done = false;
+            }
+            else {
+                InterpolateValues(1);
             }
         }
         /// <summary>

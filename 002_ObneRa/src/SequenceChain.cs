@@ -72,11 +72,14 @@ namespace ObneRa {
             if (Done) {
                 return;
             }
+            // An empty chain has nothing to play, looping or not, so it is done at once.
+            if (SequenceBlocks.Count == 0) {
+                Done = true;
+                return;
+            }
             // Moves on only after the current block reports Done, and the new block is updated in
             // the same frame so no frame is lost.
             if ((CurrentSequenceIndex == -1) || SequenceBlocks.ToArray()[CurrentSequenceIndex].Done) {
-                // With an empty block list, -1 equals Count - 1, so a non-looping chain is marked
-                // Done and returns before the lookup below.
                 if (CurrentSequenceIndex == SequenceBlocks.Count - 1) {
                     if (Looping) {
                         foreach (SequenceBlock block in SequenceBlocks) {

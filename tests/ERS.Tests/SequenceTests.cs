@@ -32,7 +32,7 @@ namespace ERS.Tests
         }
 
         [Fact]
-        public void ZeroTimeBlockIsDoneOnFirstUpdateAndStaysDoneAfterReset()
+        public void ZeroTimeBlockIsDoneOnFirstUpdateAndStaysDoneOnItsTargetAfterReset()
         {
             SequenceBlock block = Block(0, 10, 50);
             block.Update(Frame(1));
@@ -40,8 +40,9 @@ namespace ERS.Tests
             Assert.Equal(new Vector2(50, 0), block.InterpolatedPosition);
 
             block.Reset();
+            block.Update(Frame(1));
             Assert.True(block.Done);
-            Assert.Equal(new Vector2(10, 0), block.InterpolatedPosition);
+            Assert.Equal(new Vector2(50, 0), block.InterpolatedPosition);
         }
 
         [Fact]
@@ -138,11 +139,17 @@ namespace ERS.Tests
         }
 
         [Fact]
-        public void EmptyChainIsDoneOnItsFirstUpdate()
+        public void EmptyChainIsDoneOnItsFirstUpdateEvenWhenLooping()
         {
             SequenceChain chain = new SequenceChain();
             chain.Update(Frame(16));
             Assert.True(chain.Done);
+
+            SequenceChain looping = new SequenceChain();
+            looping.Looping = true;
+            looping.Update(Frame(16));
+            looping.Update(Frame(16));
+            Assert.True(looping.Done);
         }
 
         [Fact]
