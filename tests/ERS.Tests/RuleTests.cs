@@ -226,6 +226,35 @@ namespace ERS.Tests
         }
 
         [Fact]
+        public void ACorruptSaveFileReturnsToTheChoiceAndALoadsFromTheSameDevice()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "ers-saves-" + Guid.NewGuid());
+            string file = Path.Combine(folder, "Egyptian Rat Smash Save Data", "ERS System File");
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllText(file, "not save data");
+            Environment.SetEnvironmentVariable("ERS_SAVED_GAMES", folder);
+            try
+            {
+                using (GameHarness game = new GameHarness(trial: false))
+                {
+                    game.PressWhenReady<StorageScreenManager>(pad => pad.Buttons.A);
+                    game.Frames(10);
+                    Assert.Null(game.Find<TitleScreen>());
+
+                    File.Delete(file);
+                    game.Press(pad => pad.Buttons.A);
+                    game.Until(() => game.Find<TitleScreen>() != null);
+                    Assert.True(File.Exists(file));
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("ERS_SAVED_GAMES", null);
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
         public void ParticlePoolTakesBackParticlesWhenTheyDie()
         {
             using (GameHarness game = new GameHarness())

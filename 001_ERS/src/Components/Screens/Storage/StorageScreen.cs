@@ -255,8 +255,8 @@ namespace ERS.Components.Screens.Storage
                                     gameLoadRequested = true;
 
                                     // GetDevice finishes the request asynchronously when the
-                                    // player closes the selector. Once set, result is never
-                                    // cleared on this screen instance.
+                                    // player closes the selector. result is cleared again when
+                                    // A starts a new attempt.
                                     result =
                                             StorageDevice.BeginShowSelector(
                                             new AsyncCallback(GetDevice),
@@ -301,8 +301,8 @@ namespace ERS.Components.Screens.Storage
 
                         if (screenType == StorageScreenType.Load)
                         {
-                            // The direct path runs only when no selector was used, that is while
-                            // checkResult is false and result is still null.
+                            // The direct path runs only when this attempt used no selector, that is
+                            // while checkResult is false and result is still null.
                             if (gameLoadRequested && 
                                 (!checkResult && result == null))
                             {
@@ -496,13 +496,18 @@ namespace ERS.Components.Screens.Storage
             {   
                 // Read file
                 Stream stream = container.OpenFile("ERS System File", FileMode.Open);
-                // Replaces the default SaveData created above with the stored one.
-                XmlSerializer serializer = new XmlSerializer(typeof(SaveData));
-                GameData.SaveData = (SaveData)serializer.Deserialize(stream);
-    
-                // Close the file
-                stream.Close();
-                container.Dispose();
+                try
+                {
+                    // Replaces the default SaveData created above with the stored one.
+                    XmlSerializer serializer = new XmlSerializer(typeof(SaveData));
+                    GameData.SaveData = (SaveData)serializer.Deserialize(stream);
+                }
+                finally
+                {
+                    // Close the file, also when it cannot be read
+                    stream.Close();
+                    container.Dispose();
+                }
 
                 // Make sound adjustments
                 AudioCategory audioCategory = 
@@ -570,12 +575,17 @@ namespace ERS.Components.Screens.Storage
                 // Write file
                 Stream stream = 
                     container.CreateFile("ERS System File");
-                XmlSerializer serializer = new XmlSerializer(typeof(SaveData));
-                serializer.Serialize(stream, GameData.SaveData);
-        
-                // Close the file
-                stream.Close();
-                container.Dispose();
+                try
+                {
+                    XmlSerializer serializer = new XmlSerializer(typeof(SaveData));
+                    serializer.Serialize(stream, GameData.SaveData);
+                }
+                finally
+                {
+                    // Close the file, also when it cannot be written
+                    stream.Close();
+                    container.Dispose();
+                }
 
                 // Reached only after the file is written and closed.
                 operationComplete = true;
@@ -636,6 +646,9 @@ namespace ERS.Components.Screens.Storage
                 GameData.Sound.PlaySoundEffect("PositiveSelection");
 
                 playerIndex = index;
+                // A new attempt starts with no selector result, so a device that is still
+                // connected from an earlier failed attempt is used directly.
+                result = null;
                 // From the next frame, Update calls UpdateStorage instead of reading input.
                 selecting = true;
             }
