@@ -5,6 +5,7 @@ using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
 using ObneRa;
 using ERS.Components.Entity;
 using ERS.Components.Input;
@@ -192,6 +193,24 @@ namespace ERS.Tests
         {
             FieldInfo text = typeof(AnimatingText).GetField("text", BindingFlags.NonPublic | BindingFlags.Instance);
             return Find<ScreenComponentManager>().ScreenTextBars.Select(bar => (string)text.GetValue(bar.TextAnimation)).ToArray();
+        }
+
+        /// <summary>
+        /// The colour of one pixel after the drawing is done on a black target.
+        /// </summary>
+        public Color Pixel(Action draw, int x, int y)
+        {
+            GraphicsDevice device = Game.GraphicsDevice;
+            using (RenderTarget2D target = new RenderTarget2D(device, 1280, 720))
+            {
+                device.SetRenderTarget(target);
+                device.Clear(Color.Black);
+                draw();
+                device.SetRenderTarget(null);
+                Color[] pixel = new Color[1];
+                target.GetData(0, new Rectangle(x, y, 1, 1), pixel, 0, 1);
+                return pixel[0];
+            }
         }
 
         /// <summary>

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using ERS.Components.Entity;
 using ERS.Components.Screens.Gameplay;
 using ERS.Components.Screens.PlayerSelect;
@@ -251,6 +252,52 @@ namespace ERS.Tests
             {
                 Environment.SetEnvironmentVariable("ERS_SAVED_GAMES", null);
                 Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
+        public void AnEntityThatHasNotMovedIsDrawnInItsColour()
+        {
+            using (GameHarness game = new GameHarness())
+            {
+                Texture2D white = new Texture2D(game.Game.GraphicsDevice, 1, 1);
+                white.SetData(new[] { Color.White });
+                SelectionBracketEntity bracket = new SelectionBracketEntity(white, new Rectangle(0, 0, 1, 1),
+                    new Vector2(10, 10), Vector2.Zero, Color.White, 0, 0, 0, 0, BracketType.UpperLeft, 1, 1);
+                Assert.Equal(Color.White, game.Pixel(() =>
+                {
+                    game.Game.Batch.Begin();
+                    bracket.Draw(game.Game.Batch);
+                    game.Game.Batch.End();
+                }, 10, 10));
+            }
+        }
+
+        /// <summary>
+        /// The explosion drawn with alpha blending, as the smoke systems are.
+        /// </summary>
+        class AlphaBlendedExplosion : ExplosionParticleSystem
+        {
+            public AlphaBlendedExplosion(Game game, SpriteBatch batch) : base(game, batch, 1)
+            {
+            }
+
+            protected override void InitializeConstants()
+            {
+                base.InitializeConstants();
+                spriteBlendMode = BlendState.AlphaBlend;
+            }
+        }
+
+        [Fact]
+        public void AParticleAtItsBirthIsNotYetSeen()
+        {
+            using (GameHarness game = new GameHarness())
+            {
+                AlphaBlendedExplosion explosion = new AlphaBlendedExplosion(game.Game, game.Game.Batch);
+                game.Game.Components.Add(explosion);
+                explosion.AddParticles(new Vector2(640, 360));
+                Assert.Equal(Color.Black, game.Pixel(() => explosion.Draw(new GameTime()), 640, 360));
             }
         }
 

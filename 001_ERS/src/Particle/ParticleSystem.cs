@@ -349,9 +349,10 @@ namespace ERS.Particle
                 var linear = particles[i].TimeSinceStart / particles[i].Lifetime;
                 // Alpha follows 4t(1 - t) over the life fraction t. It is 0 at birth and at death
                 // and 1 at the midpoint, e.g. t = 0.25 gives 0.75. Size grows from 75% to 100% of
-                // Scale over the same span.
+                // Scale over the same span. RGB is scaled by alpha too, since alpha blending takes
+                // premultiplied colours.
                 var factor = 4 * linear * (1 - linear);
-                var color = new Color(new Vector4(1, 1, 1, factor));
+                var color = new Color(new Vector4(factor, factor, factor, factor));
 
                 // Determine the size of the particle.
                 var scale = particles[i].Scale * (0.75f + 0.25f * linear);

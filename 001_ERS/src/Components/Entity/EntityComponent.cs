@@ -156,6 +156,7 @@ namespace ERS.Components.Entity
 
             baseColor = color;
             targetColor = color;
+            interpolatedColor = color;
 
             // Interpolation parameters.
 			this.interpolationType = interpolationType;
