@@ -296,10 +296,11 @@ namespace ERS.Components.Avatar
         public void UpdatePlayerAvatarInfo(PlayerIndex index)
         {
             // A new renderer is built only when the description changes. When the session has no
-            // description, the stored random one never equals null, so every call makes a fresh
-            // random avatar and renderer.
+            // description, the stored random one is kept, so the avatar looks the same on every
+            // screen.
             if ((avatarDescriptions[index] == null) ||
-                (!avatarDescriptions[index].Equals(GameData.Session.Players[index].AvatarDescription)))
+                ((GameData.Session.Players[index].AvatarDescription != null) &&
+                 !avatarDescriptions[index].Equals(GameData.Session.Players[index].AvatarDescription)))
             {
                 if (GameData.Session.Players[index].AvatarDescription == null)
                 {

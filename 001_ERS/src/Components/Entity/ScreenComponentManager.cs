@@ -518,7 +518,7 @@ namespace ERS.Components.Entity {
 
             exitLabel = Game.Content.Load<SequenceEntity>(EXIT_LABEL_SEQUENCE_ASSET);
             exitLabel.ChangeSequence(STATIC_SEQUENCE_IDLE_KEY);
-            SequenceEntities.Add(pauseLabel);
+            SequenceEntities.Add(exitLabel);
 
             // Initialize pause screen selection rectangles (used to detect input)
             resumeSelectionRectangle = new Rectangle(
@@ -1017,7 +1017,7 @@ namespace ERS.Components.Entity {
                         // Centre origin, so rotation and scaling pivot on each brick's middle.
                         Vector2 origin = new Vector2(TRANSITION_WIDTH / 2, TRANSITION_HEIGHT / 2);
                         // The angle is stored in degrees and converted here.
-                        sb.Draw(transitionTexture, transitionPositions[j, i], r, Color.White,
+                        sb.Draw(transitionTexture, transitionPositions[i, j], r, Color.White,
                             MathHelper.ToRadians(transitionRotation),
                             origin, transitionScale, SpriteEffects.None, 0.0f);
                     }

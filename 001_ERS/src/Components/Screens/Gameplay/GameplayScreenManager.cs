@@ -1017,10 +1017,10 @@ namespace ERS.Components.Screens.Gameplay
                         Bonk = true;
                     }
                 }
-                if (smashUpdated)
-                {
-                    smashPlayers[firstUpIndex] = true;
-                }
+            }
+            if (smashUpdated)
+            {
+                smashPlayers[firstUpIndex] = true;
             }
         }
         /// <summary>

@@ -112,8 +112,9 @@ namespace ERS.Components.Screens.StageSelect
         private void UpdateMain(GameTime gameTime)
         {
             // Every active player can drive the same cursor. The loop handles each player in index
-            // order, so two presses in one frame both apply, one after the other.
-            for (int i = 0; i < GameData.Session.ActiveIndexes.Count; i++)
+            // order and stops once a confirm or back has started the transition, so no later
+            // press in the same frame changes the choice.
+            for (int i = 0; (i < GameData.Session.ActiveIndexes.Count) && !nextScreen && !previousScreen; i++)
             {
                 this.UpdateInput(GameData.Session.ActiveIndexes[i]);
             }
