@@ -22,7 +22,7 @@ namespace ObneRa {
 
         private Texture2D texture = null;
 
-        private int interpolationType = 0;
+        private int interpolationType = LINEAR_INTERPOLATION;
 
         private float targetTime = 0.0f;
         private float elapsedTime = 0.0f;
@@ -234,7 +234,6 @@ namespace ObneRa {
         /// clamping 600 to 500.
         /// </summary>
         public float CalculateRate(int elapsedGameTime) {
-            float result = 0;
             if (targetTime == 0) {
                 return 1;
             }
@@ -244,10 +243,9 @@ namespace ObneRa {
             if (elapsedTime > targetTime) {
                 elapsedTime = targetTime;
             }
-            result = elapsedTime / targetTime;
-            return result;
+            return elapsedTime / targetTime;
         }
-        static float LinearInterporlation(float rate, float targetValue, float baseValue) {
+        static float LinearInterpolation(float rate, float targetValue, float baseValue) {
             // rate 0 gives the base value and rate 1 the target. Example: rate 0.25 between 100
             // and 200 gives 125.
             return (targetValue * rate) + (baseValue * (1 - rate));
@@ -257,9 +255,9 @@ namespace ObneRa {
         /// Moves along a half circle whose diameter is the horizontal span, centred at the target's
         /// Y, so the vertical offset comes only from the arc, and the base Y plays no part.
         /// </summary>
-        static Vector2 ArcInterporlation(float rate, Vector2 targetValue, Vector2 baseValue) {
+        static Vector2 ArcInterpolation(float rate, Vector2 targetValue, Vector2 baseValue) {
             float length = 0;
-            double local_rate = 0;
+            double angle = 0;
             Vector2 center = Vector2.Zero;
             Vector2 interpolation = Vector2.Zero;
 
@@ -269,10 +267,10 @@ namespace ObneRa {
                 // The angle runs from pi to 2*pi, the upper half in screen coordinates where Y
                 // grows downward. Example: base X 0, target X 100, rate 0.5 gives angle 1.5*pi, so
                 // X is 50 and Y is target Y minus 50.
-                local_rate = (float)(Math.PI) + ((float)(Math.PI) * rate);
+                angle = (float)(Math.PI) + ((float)(Math.PI) * rate);
                 center = new Vector2((baseValue.X + length / 2), targetValue.Y);
-                interpolation.X = (int)Math.Round(center.X + ((length / 2) * Math.Cos(local_rate)));
-                interpolation.Y = (int)Math.Round(center.Y + ((length / 2) * Math.Sin(local_rate)));
+                interpolation.X = (int)Math.Round(center.X + ((length / 2) * Math.Cos(angle)));
+                interpolation.Y = (int)Math.Round(center.Y + ((length / 2) * Math.Sin(angle)));
                 // Rounding can step a pixel past either end, so X is clamped into the span.
                 if (interpolation.X < baseValue.X) { interpolation.X = baseValue.X; }
                 if (interpolation.X > targetValue.X) { interpolation.X = targetValue.X; }
@@ -282,10 +280,10 @@ namespace ObneRa {
                 length = baseValue.X - targetValue.X;
                 // The angle runs from 2*pi down to pi, tracing the same upper half circle from
                 // right to left.
-                local_rate = (float)(Math.PI * 2) - ((float)(Math.PI) * rate);
+                angle = (float)(Math.PI * 2) - ((float)(Math.PI) * rate);
                 center = new Vector2((baseValue.X - length / 2), targetValue.Y);
-                interpolation.X = (int)Math.Round(center.X + ((length / 2) * Math.Cos(local_rate)));
-                interpolation.Y = (int)Math.Round(center.Y + ((length / 2) * Math.Sin(local_rate)));
+                interpolation.X = (int)Math.Round(center.X + ((length / 2) * Math.Cos(angle)));
+                interpolation.Y = (int)Math.Round(center.Y + ((length / 2) * Math.Sin(angle)));
                 if (interpolation.X > baseValue.X) { interpolation.X = baseValue.X; }
                 if (interpolation.X < targetValue.X) { interpolation.X = targetValue.X; }
             }
@@ -305,31 +303,31 @@ namespace ObneRa {
                 // Position and origin are cut to whole pixels; rotation, scale and colour keep
                 // fractions.
                 interpolatedPosition = new Vector2(
-                        (int)LinearInterporlation(rate, modTarget.X, basePosition.X),
-                        (int)LinearInterporlation(rate, modTarget.Y, basePosition.Y));
+                        (int)LinearInterpolation(rate, modTarget.X, basePosition.X),
+                        (int)LinearInterpolation(rate, modTarget.Y, basePosition.Y));
             }
             else {
                 modTarget = (targetPosition + shiftPosition);
-                interpolatedPosition = ArcInterporlation(rate, modTarget, basePosition);
+                interpolatedPosition = ArcInterpolation(rate, modTarget, basePosition);
             }
 
             interpolatedOrigin = new Vector2(
-                (int)LinearInterporlation(rate, targetOrigin.X, baseOrigin.X),
-                (int)LinearInterporlation(rate, targetOrigin.Y, baseOrigin.Y));
+                (int)LinearInterpolation(rate, targetOrigin.X, baseOrigin.X),
+                (int)LinearInterpolation(rate, targetOrigin.Y, baseOrigin.Y));
 
-            interpolatedRotation = LinearInterporlation(rate, targetRotation, baseRotation);
+            interpolatedRotation = LinearInterpolation(rate, targetRotation, baseRotation);
 
             interpolatedScale = new Vector2(
-                LinearInterporlation(rate, targetScale.X, baseScale.X),
-                LinearInterporlation(rate, targetScale.Y, baseScale.Y));
+                LinearInterpolation(rate, targetScale.X, baseScale.X),
+                LinearInterpolation(rate, targetScale.Y, baseScale.Y));
 
             // Each channel stays within 0..255 because it lies between two byte values while rate
             // is in 0..1.
             interpolatedColor = new Color(
-                (byte)(LinearInterporlation(rate, targetColor.R, baseColor.R)),
-                (byte)(LinearInterporlation(rate, targetColor.G, baseColor.G)),
-                (byte)(LinearInterporlation(rate, targetColor.B, baseColor.B)),
-                (byte)(LinearInterporlation(rate, targetColor.A, baseColor.A)));
+                (byte)(LinearInterpolation(rate, targetColor.R, baseColor.R)),
+                (byte)(LinearInterpolation(rate, targetColor.G, baseColor.G)),
+                (byte)(LinearInterpolation(rate, targetColor.B, baseColor.B)),
+                (byte)(LinearInterpolation(rate, targetColor.A, baseColor.A)));
         }
         /// <summary>
         /// Resets this instance.
@@ -381,10 +379,8 @@ namespace ObneRa {
             // The sprite is placed at position plus origin because SpriteBatch rotates and scales
             // around the origin point, which keeps the top-left at InterpolatedPosition when
             // untransformed.
-            Matrix pos = Matrix.CreateTranslation(InterpolatedPosition.X + InterpolatedOrigin.X,
-                InterpolatedPosition.Y + InterpolatedOrigin.Y,
-                0);
-            Vector2 objectPosition = new Vector2(pos.Translation.X, pos.Translation.Y);
+            Vector2 objectPosition = new Vector2(InterpolatedPosition.X + InterpolatedOrigin.X,
+                InterpolatedPosition.Y + InterpolatedOrigin.Y);
 
             SpriteEffects effects = SpriteEffects.None;
             if (FlipH) effects |= SpriteEffects.FlipHorizontally;
@@ -404,11 +400,9 @@ namespace ObneRa {
             }
             else {
                 for (int i = 0; i < Clones; ++i) {
-                    Matrix pos2 = Matrix.CreateTranslation(
+                    Vector2 objectPosition2 = new Vector2(
                         InterpolatedPosition.X + InterpolatedOrigin.X + (i * CloneOffset.X),
-                        InterpolatedPosition.Y + InterpolatedOrigin.Y + (i * CloneOffset.Y),
-                        0);
-                    Vector2 objectPosition2 = new Vector2(pos2.Translation.X, pos2.Translation.Y);
+                        InterpolatedPosition.Y + InterpolatedOrigin.Y + (i * CloneOffset.Y));
 
                     // Each copy is drawn slightly in front of the previous one by layer depth.
                     // Example: depth 0.5 gives 0.5, 0.4999, 0.4998.

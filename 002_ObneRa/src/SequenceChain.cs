@@ -79,7 +79,7 @@ namespace ObneRa {
             }
             // Moves on only after the current block reports Done, and the new block is updated in
             // the same frame so no frame is lost.
-            if ((CurrentSequenceIndex == -1) || SequenceBlocks.ToArray()[CurrentSequenceIndex].Done) {
+            if ((CurrentSequenceIndex == -1) || SequenceBlocks[CurrentSequenceIndex].Done) {
                 if (CurrentSequenceIndex == SequenceBlocks.Count - 1) {
                     if (Looping) {
                         foreach (SequenceBlock block in SequenceBlocks) {
@@ -105,7 +105,7 @@ namespace ObneRa {
                     CurrentSequenceIndex++;
                 }
             }
-            SequenceBlocks.ToArray()[CurrentSequenceIndex].Update(gameTime);
+            SequenceBlocks[CurrentSequenceIndex].Update(gameTime);
         }
         /// <summary>
         /// Resets this instance.
@@ -125,7 +125,7 @@ namespace ObneRa {
             if (CurrentSequenceIndex == -1) {
                 return;
             }
-            SequenceBlocks.ToArray()[CurrentSequenceIndex].Draw(batch);
+            SequenceBlocks[CurrentSequenceIndex].Draw(batch);
         }
         #endregion
     }

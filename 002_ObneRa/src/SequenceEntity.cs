@@ -30,7 +30,7 @@ namespace ObneRa {
         }
         #endregion
 
-         #region Methods
+        #region Methods
         public void Init(ContentManager content) {
             #region Sanity Checks
             if (SequenceChainDictionary.Count > 0) {

@@ -8,7 +8,7 @@ using Microsoft.Xna.Framework.Content;
 
 namespace ObneRa {
     /// <summary>
-    /// This class will be instansiated by the XNA Framework Content 
+    /// This class will be instantiated by the XNA Framework Content 
     /// Pipeline to read the specified data type from binary .xnb format.
     /// 
     /// Unlike the other Content Pipeline support classes, this should
