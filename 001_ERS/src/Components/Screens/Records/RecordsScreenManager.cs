@@ -306,13 +306,13 @@ namespace ERS.Components.Screens.Records {
 		/// </summary>
 		private string FormatTime(string time) {
 			int intTime = int.Parse(time);
-			int seconds = intTime / 60;
-			int minutes = intTime % 60;
+			int minutes = intTime / 60;
+			int seconds = intTime % 60;
 			
 
 			// The quotient by 60 comes before "m" and the remainder comes before "s". For example,
 			// "125" becomes "2m 5s".
-			return seconds.ToString() + "m " + minutes.ToString() + "s";
+			return minutes.ToString() + "m " + seconds.ToString() + "s";
 		}
 	}
 }
