@@ -118,10 +118,10 @@ namespace ERS.Components.Screens.PlayerSelect
 
         void UpdateInput(PlayerIndex playerIndex)
         {
-            VirtualPadState vps = GameData.Input.VirtualPadStates[playerIndex];
-            VirtualPadButtons vpb = vps.Buttons;
+            VirtualPadState state = GameData.Input.VirtualPadStates[playerIndex];
+            VirtualPadButtons buttons = state.Buttons;
 
-            if (InputState.IsPush(vpb.A))
+            if (InputState.IsPush(buttons.A))
             {
                 // A second A press from a player who has already joined confirms the screen. The
                 // first press only registers that player, so at least one player must have joined
@@ -158,7 +158,7 @@ namespace ERS.Components.Screens.PlayerSelect
                 }
             }
 
-            else if (InputState.IsPush(vpb.B))
+            else if (InputState.IsPush(buttons.B))
             {
                 GameData.Sound.PlaySoundEffect("PositiveSelection");
                 playerSelectScreenManager.TransitionState = TransitionStateType.On;
