@@ -20,7 +20,7 @@ namespace ERS.Components.Screens.PlayerSelect
     /// </summary>
     public class PlayerSelectScreenManager : ScreenComponentManager
     {
-        #region Sequence Assetss
+        #region Sequence Assets
         private const String PLAYER1_BOX_SEQUENCE_ASSET =
             "Sequences/PlayerSelect/Player1Box";
         private const string PLAYER2_BOX_SEQUENCE_ASSET =
