@@ -88,8 +88,8 @@ namespace ERS.Components.Screens.Trial
         {
             VirtualPadState padState = GameData.Input.VirtualPadStates[playerIndex];
             VirtualPadButtons buttons = padState.Buttons;
-            VirtualPadDPad dpad = padState.ThumbSticks.Left;
-            VirtualPadDPad dpadKey = padState.DPad;
+            VirtualPadDPad leftThumbStick = padState.ThumbSticks.Left;
+            VirtualPadDPad dPad = padState.DPad;
             if (InputState.IsPush(buttons.A))
             {
                 // The first pad to press A becomes the active one. Later presses only repeat the
