@@ -75,16 +75,16 @@ namespace ERS.Components
                 {
                     if (Players[playerIndex].SignedIn)
                     {
-                        bool isActive = true;
+                        bool signedOut = true;
                         // Presence is matched by gamertag, not by pad, so the player counts as
                         // still present even if the same gamer is now signed in on another pad.
                         for (int i = 0; i < Gamer.SignedInGamers.Count; i++)
                         {
                             if (Gamer.SignedInGamers[i].Gamertag.Equals(Players[playerIndex].Gamertag))
-                                isActive = false;
+                                signedOut = false;
                         }
 
-                        if (isActive) // Player has signed out, so we need to close out the session
+                        if (signedOut) // Player has signed out, so we need to close out the session
                         {
                             this.closeSession = true;
                         }
@@ -104,7 +104,7 @@ namespace ERS.Components
                                     this.Players[playerIndex].Gamertag = Gamer.SignedInGamers[playerIndex].Gamertag;
 
                                     // Get Avatar
-                                    IAsyncResult result = AvatarDescription.BeginGetFromGamer((Gamer)Gamer.SignedInGamers[playerIndex], null, null); 
+                                    IAsyncResult result = AvatarDescription.BeginGetFromGamer(Gamer.SignedInGamers[playerIndex], null, null); 
 
                                     // Blocks the update until the avatar fetch completes, so a
                                     // sign-in can stall this frame.
@@ -175,7 +175,7 @@ namespace ERS.Components
                         Players[playerIndex].Gamertag = Gamer.SignedInGamers[playerIndex].Gamertag;
 
                         // Get Avatar
-                        IAsyncResult result = AvatarDescription.BeginGetFromGamer((Gamer)Gamer.SignedInGamers[playerIndex], null, null);
+                        IAsyncResult result = AvatarDescription.BeginGetFromGamer(Gamer.SignedInGamers[playerIndex], null, null);
 
                         result.AsyncWaitHandle.WaitOne();
                         Players[playerIndex].AvatarDescription = AvatarDescription.EndGetFromGamer(result);
