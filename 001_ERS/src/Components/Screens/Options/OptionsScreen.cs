@@ -67,11 +67,11 @@ namespace ERS.Components.Screens.Options
             // Screen Manager
             this.optionsScreenManager = new OptionsScreenManager(Game, Game.Content, Batch, backgroundAsset);
 
-            // Assign the volumes from savedata to SettingsScreenManager
+            // Assign the volumes from savedata to OptionsScreenManager
             optionsScreenManager.BgmVolume = GameData.SaveData.BgmVolume;
             // Saved volume is a whole step 0–9; dividing by 10 gives the player volume, e.g. step
             // 7 gives 0.7. The maximum step 9 gives 0.9, so full volume 1.0 is never reached.
-            bgmVolume = (float)(GameData.SaveData.BgmVolume / 10.0f);
+            bgmVolume = GameData.SaveData.BgmVolume / 10.0f;
             optionsScreenManager.SfxVolume = GameData.SaveData.SfxVolume;
             optionsScreenManager.Difficulty = GameData.SaveData.Difficulty;
             // The Original values are the snapshot that B restores; they must be taken here before
@@ -139,10 +139,10 @@ namespace ERS.Components.Screens.Options
                 this.optionsScreenManager.SfxVolume = this.optionsScreenManager.OriginalSfxVolume;
                 this.optionsScreenManager.Difficulty = this.optionsScreenManager.OriginalDifficulty;
 
-                bgmVolume = (float)(this.optionsScreenManager.BgmVolume / 10.0f);
+                bgmVolume = this.optionsScreenManager.BgmVolume / 10.0f;
                 MediaPlayer.Volume = bgmVolume;
 
-                this.sfxCategory.SetVolume((float)(this.optionsScreenManager.SfxVolume / 10.0f));
+                this.sfxCategory.SetVolume(this.optionsScreenManager.SfxVolume / 10.0f);
 
                 GameData.Sound.PlaySoundEffect("PositiveSelection");
 
@@ -160,7 +160,7 @@ namespace ERS.Components.Screens.Options
 
                         this.optionsScreenManager.BgmVolume -= 1;
 
-                        bgmVolume = (float)(this.optionsScreenManager.BgmVolume / 10.0f);
+                        bgmVolume = this.optionsScreenManager.BgmVolume / 10.0f;
                         MediaPlayer.Volume = bgmVolume;
                     }
                     else
@@ -176,7 +176,7 @@ namespace ERS.Components.Screens.Options
 
                         this.optionsScreenManager.SfxVolume -= 1;
 
-                        this.sfxCategory.SetVolume((float)(this.optionsScreenManager.SfxVolume / 10.0f));
+                        this.sfxCategory.SetVolume(this.optionsScreenManager.SfxVolume / 10.0f);
                     }
                     else
                     {
@@ -207,7 +207,7 @@ namespace ERS.Components.Screens.Options
 
                         this.optionsScreenManager.BgmVolume += 1;
 
-                        bgmVolume = (float)(this.optionsScreenManager.BgmVolume / 10.0f);
+                        bgmVolume = this.optionsScreenManager.BgmVolume / 10.0f;
                         MediaPlayer.Volume = bgmVolume;
                     }
                     else
@@ -223,7 +223,7 @@ namespace ERS.Components.Screens.Options
 
                         this.optionsScreenManager.SfxVolume += 1;
 
-                        this.sfxCategory.SetVolume((float)(this.optionsScreenManager.SfxVolume / 10.0f));
+                        this.sfxCategory.SetVolume(this.optionsScreenManager.SfxVolume / 10.0f);
                     }
                     else
                     {
