@@ -26,10 +26,10 @@ namespace ERS
         private int difficulty;
 
         private int gamesPlayed;
-        private int extraStage1Status = 0;
-        private int extraStage2Status = 0;
-        private int extraStage3Status = 0;
-        private int extraStage4Status = 0;
+        private int extraStage1Status = STAGE_LOCKED;
+        private int extraStage2Status = STAGE_LOCKED;
+        private int extraStage3Status = STAGE_LOCKED;
+        private int extraStage4Status = STAGE_LOCKED;
 
         private string timeGamerTag1 = string.Empty;
         private string timeGamerTag2 = string.Empty;
