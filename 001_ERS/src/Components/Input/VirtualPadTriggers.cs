@@ -1,7 +1,7 @@
 namespace ERS.Components.Input
 {
     /// <summary>
-    /// This object is a container of virtual triggers that resembles to those
+    /// This object is a container of virtual triggers that resemble those
     /// of Xbox pads. It represents the expanded version of Microsoft's 
     /// GamePadTriggers.
     /// </summary>
