@@ -109,18 +109,18 @@ namespace ERS.Components.Screens.Results {
 
 		private void UpdateInput(PlayerIndex playerIndex) {
             VirtualPadState virtualPadState = GameData.Input.VirtualPadStates[playerIndex];
-            VirtualPadButtons vpb = virtualPadState.Buttons;
-            VirtualPadDPad vpdt = virtualPadState.ThumbSticks.Left;
-            VirtualPadDPad vpdp = virtualPadState.DPad;
+            VirtualPadButtons buttons = virtualPadState.Buttons;
+            VirtualPadDPad leftStick = virtualPadState.ThumbSticks.Left;
+            VirtualPadDPad dpad = virtualPadState.DPad;
 
             // A locks in the current selection; the manager plays its exit transition and later
             // reports Done.
-            if (InputState.IsPush(vpb.A)) {
+            if (InputState.IsPush(buttons.A)) {
                 GameData.Sound.PlaySoundEffect(SoundComponent.SFX_POSITIVE_SELECTION);
                 resultsScreenManager.TransitionState = TransitionStateType.On;
             }
 
-            else if (InputState.IsPush(vpdp.Down, vpdt.Down)) {
+            else if (InputState.IsPush(dpad.Down, leftStick.Down)) {
                 // Moving down from No plays the blocked cursor sound and leaves the selection as
                 // is.
                 if (selection == SelectionType.Yes) {
@@ -134,7 +134,7 @@ namespace ERS.Components.Screens.Results {
                 }
             }
 
-            else if (InputState.IsPush(vpdp.Up, vpdt.Up)) {
+            else if (InputState.IsPush(dpad.Up, leftStick.Up)) {
                 // Moving up from Yes plays the blocked cursor sound and leaves the selection as
                 // is.
                 if (selection == SelectionType.No) {
