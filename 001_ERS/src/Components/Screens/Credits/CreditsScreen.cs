@@ -77,9 +77,9 @@ namespace ERS.Components.Screens.Credits
         private void UpdateInput(PlayerIndex playerIndex)
         {
             VirtualPadState virtualPadState = GameData.Input.VirtualPadStates[playerIndex];
-            VirtualPadButtons vpbs = virtualPadState.Buttons;
+            VirtualPadButtons buttons = virtualPadState.Buttons;
 
-            if (InputState.IsPush(vpbs.B))
+            if (InputState.IsPush(buttons.B))
             {
                 GameData.Sound.PlaySoundEffect("PositiveSelection");
                 // Setting On starts the outgoing transition; the screen switch happens once the

@@ -18,7 +18,7 @@ namespace ERS.Components.Screens.Credits
     /// </summary>
     public class CreditsScreenManager : ScreenComponentManager
     {
-        #region Sequence Assetss
+        #region Sequence Assets
         private const String STUDIO_NAME_LABEL_SEQUENCE_ASSET = 
             "Sequences/Credits/StudioNameLabel";
         private const String JALRANO_LABEL_SEQUENCE_ASSET =
