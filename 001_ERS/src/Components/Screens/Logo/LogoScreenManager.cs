@@ -51,7 +51,7 @@ namespace ERS.Components.Screens.Logo
 
             this.SequenceEntities.Add(logo);
 
-            Rats[PlayerIndex.One].ChangeSequence("Logo");
+            Rats[PlayerIndex.One].ChangeSequence(RAT_SEQUENCE_LOGO_KEY);
 
             this.managerState = ManagerStateType.Animating;
         }
