@@ -86,7 +86,7 @@ namespace ERS.Components.Screens.StageSelect
 
         #endregion
 
-        #region SequenceEntitiy Wrappers
+        #region SequenceEntity Wrappers
 
         /// <summary>
         /// <SequenceEntity> representation of the random stage icon for the Stage select screen.
@@ -239,9 +239,9 @@ namespace ERS.Components.Screens.StageSelect
             // 1 plays the unlock chain and marks that a stage can be unlocked, and any other value
             // plays the normal idle chain. The Dojo, Castle and Circus blocks below repeat this
             // rule with their own status fields.
-            if (GameData.SaveData.ExtraStage1Status == 0)
+            if (GameData.SaveData.ExtraStage1Status == SaveData.STAGE_LOCKED)
                 stage5Icon.ChangeSequence(STAGE_ICON_SEQUENCE_LOCKED_KEY);
-            else if (GameData.SaveData.ExtraStage1Status == 1)
+            else if (GameData.SaveData.ExtraStage1Status == SaveData.STAGE_UNLOCK)
             {
                 stage5Icon.ChangeSequence(STAGE_ICON_SEQUENCE_UNLOCK_KEY);
                 // Nothing here clears the flag; it starts false and this method only ever sets it
@@ -260,9 +260,9 @@ namespace ERS.Components.Screens.StageSelect
 
             //Load the Dojo stage icon for the Stage select screen.
             stage6Icon = Game.Content.Load<SequenceEntity>(STAGE6_ICON_SEQUENCE_ASSET);
-            if (GameData.SaveData.ExtraStage2Status == 0)
+            if (GameData.SaveData.ExtraStage2Status == SaveData.STAGE_LOCKED)
                 stage6Icon.ChangeSequence(STAGE_ICON_SEQUENCE_LOCKED_KEY);
-            else if (GameData.SaveData.ExtraStage2Status == 1)
+            else if (GameData.SaveData.ExtraStage2Status == SaveData.STAGE_UNLOCK)
             {
                 stage6Icon.ChangeSequence(STAGE_ICON_SEQUENCE_UNLOCK_KEY);
                 unlockFlag = true;
@@ -277,9 +277,9 @@ namespace ERS.Components.Screens.StageSelect
 
             //Load the Castle stage icon for the Stage select screen.
             stage7Icon = Game.Content.Load<SequenceEntity>(STAGE7_ICON_SEQUENCE_ASSET);
-            if (GameData.SaveData.ExtraStage3Status == 0)
+            if (GameData.SaveData.ExtraStage3Status == SaveData.STAGE_LOCKED)
                 stage7Icon.ChangeSequence(STAGE_ICON_SEQUENCE_LOCKED_KEY);
-            else if (GameData.SaveData.ExtraStage3Status == 1)
+            else if (GameData.SaveData.ExtraStage3Status == SaveData.STAGE_UNLOCK)
             {
                 stage7Icon.ChangeSequence(STAGE_ICON_SEQUENCE_UNLOCK_KEY);
                 unlockFlag = true;
@@ -294,9 +294,9 @@ namespace ERS.Components.Screens.StageSelect
 
             //Load the Circus stage icon for the Stage select screen.
             stage8Icon = Game.Content.Load<SequenceEntity>(STAGE8_ICON_SEQUENCE_ASSET);
-            if (GameData.SaveData.ExtraStage4Status == 0)
+            if (GameData.SaveData.ExtraStage4Status == SaveData.STAGE_LOCKED)
                 stage8Icon.ChangeSequence(STAGE_ICON_SEQUENCE_LOCKED_KEY);
-            else if (GameData.SaveData.ExtraStage4Status == 1)
+            else if (GameData.SaveData.ExtraStage4Status == SaveData.STAGE_UNLOCK)
             {
                 stage8Icon.ChangeSequence(STAGE_ICON_SEQUENCE_UNLOCK_KEY);
                 unlockFlag = true;
@@ -423,7 +423,7 @@ namespace ERS.Components.Screens.StageSelect
 
                 // Only status 0 counts as locked here, so a status of 1, shown with the unlock
                 // animation in LoadContent, already displays the stage name.
-                if (GameData.SaveData.ExtraStage1Status == 0)
+                if (GameData.SaveData.ExtraStage1Status == SaveData.STAGE_LOCKED)
                 {
                     // While ExtraStage1Status is 0, this shows 1 minus GamesPlayed; with 0 games
                     // played the label reads "Complete 1 More Game(s) To Unlock!". The value is
@@ -447,7 +447,7 @@ namespace ERS.Components.Screens.StageSelect
 
                 UpdateSelectionBrackets(selectionBounds);
 
-                if (GameData.SaveData.ExtraStage2Status == 0)
+                if (GameData.SaveData.ExtraStage2Status == SaveData.STAGE_LOCKED)
                 {
                     // The Dojo threshold is 5 games; with 2 games played the label reads "Complete
                     // 3 More Game(s) To Unlock!". The count comes only from GamesPlayed, while the
@@ -472,7 +472,7 @@ namespace ERS.Components.Screens.StageSelect
 
                 UpdateSelectionBrackets(selectionBounds);
 
-                if (GameData.SaveData.ExtraStage3Status == 0)
+                if (GameData.SaveData.ExtraStage3Status == SaveData.STAGE_LOCKED)
                 {
                     // The Castle threshold is 10 games; with 4 games played this gives 6. The
                     // number is not clamped at zero.
@@ -494,7 +494,7 @@ namespace ERS.Components.Screens.StageSelect
 
                 UpdateSelectionBrackets(selectionBounds);
 
-                if (GameData.SaveData.ExtraStage4Status == 0)
+                if (GameData.SaveData.ExtraStage4Status == SaveData.STAGE_LOCKED)
                 {
                     // The Circus threshold is 25 games; with 24 games played the label reads
                     // "Complete 1 More Game(s) To Unlock!".
