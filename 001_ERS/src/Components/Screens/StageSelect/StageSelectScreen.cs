@@ -126,7 +126,7 @@ namespace ERS.Components.Screens.StageSelect
 
             Input.VirtualPadButtons virtualPadButtons = virtualPadState.Buttons;
             Input.VirtualPadDPad virtualPadDPad = virtualPadState.DPad;
-            Input.VirtualPadDPad virtualPadThumbSticks = virtualPadState.ThumbSticks.Left;
+            Input.VirtualPadDPad virtualPadLeftStick = virtualPadState.ThumbSticks.Left;
             
             // Input State
             if (Input.InputState.IsPush(virtualPadButtons.A))
@@ -202,7 +202,7 @@ namespace ERS.Components.Screens.StageSelect
                 stageSelectScreenManager.TransitionState = TransitionStateType.On;
                 previousScreen = true;
             }
-            else if (Input.InputState.IsPush(virtualPadDPad.Up, virtualPadThumbSticks.Up))
+            else if (Input.InputState.IsPush(virtualPadDPad.Up, virtualPadLeftStick.Up))
             {
                 // Moving up from Random or from the bottom row goes to the stage directly above.
                 // Random maps to Stage1. On the top row the cursor stays put and plays the
@@ -242,7 +242,7 @@ namespace ERS.Components.Screens.StageSelect
                     GameData.Sound.PlaySoundEffect("CursorMove1");
                 }
             }
-            else if (Input.InputState.IsPush(virtualPadDPad.Down, virtualPadThumbSticks.Down))
+            else if (Input.InputState.IsPush(virtualPadDPad.Down, virtualPadLeftStick.Down))
             {
                 // Moving down from Random goes to Stage5. Moving down from a top-row stage goes to
                 // the stage directly below it. On the bottom row the cursor stays put.
@@ -281,7 +281,7 @@ namespace ERS.Components.Screens.StageSelect
                     GameData.Sound.PlaySoundEffect("CursorMove1");
                 }
             }
-            else if (Input.InputState.IsPush(virtualPadDPad.Right, virtualPadThumbSticks.Right))
+            else if (Input.InputState.IsPush(virtualPadDPad.Right, virtualPadLeftStick.Right))
             {
                 // Moving right from Random always goes to Stage1, even if the cursor came from the
                 // bottom row. Stage4 and Stage8 are the right edges, and the rows do not wrap into
@@ -333,7 +333,7 @@ namespace ERS.Components.Screens.StageSelect
                     GameData.Sound.PlaySoundEffect("CursorMove1");
                 }
             }
-            else if (Input.InputState.IsPush(virtualPadDPad.Left, virtualPadThumbSticks.Left))
+            else if (Input.InputState.IsPush(virtualPadDPad.Left, virtualPadLeftStick.Left))
             {
                 // Moving left from either Stage1 or Stage5 goes to Random. Nothing is to the left
                 // of Random, so pressing left there only plays the blocked sound.
@@ -506,48 +506,48 @@ namespace ERS.Components.Screens.StageSelect
                 }
 
                 //Randomize.
-                Random randomSeed = new Random();
+                Random random = new Random();
                 // The upper bound of Next is exclusive, so maxStages + 1 makes maxStages itself
                 // reachable. With a pool of 6, stageNumber falls in 1 to 6. The pool is set by the
                 // games-played thresholds, not by the extra-stage save statuses, so the unlock
                 // check on confirm does not apply here.
-                int stageNumber = randomSeed.Next(1, maxStages + 1);
+                int stageNumber = random.Next(1, maxStages + 1);
 
                 //Walk the list to select randomly.
-                StageDTO gameplayDM = new StageDTO(StageType.Stage1);
+                StageDTO stageDTO = new StageDTO(StageType.Stage1);
                 if (stageNumber == 2)
                 {
-                    gameplayDM = new StageDTO(StageType.Stage2);
+                    stageDTO = new StageDTO(StageType.Stage2);
                 }
                 else if (stageNumber == 3)
                 {
-                    gameplayDM = new StageDTO(StageType.Stage3);
+                    stageDTO = new StageDTO(StageType.Stage3);
                 }
                 else if (stageNumber == 4)
                 {
-                    gameplayDM = new StageDTO(StageType.Stage4);
+                    stageDTO = new StageDTO(StageType.Stage4);
                 }
                 else if (stageNumber == 5)
                 {
-                    gameplayDM = new StageDTO(StageType.Stage5);
+                    stageDTO = new StageDTO(StageType.Stage5);
                 }
                 else if (stageNumber == 6)
                 {
-                    gameplayDM = new StageDTO(StageType.Stage6);
+                    stageDTO = new StageDTO(StageType.Stage6);
                 }
                 else if (stageNumber == 7)
                 {
-                    gameplayDM = new StageDTO(StageType.Stage7);
+                    stageDTO = new StageDTO(StageType.Stage7);
                 }
                 else if (stageNumber == 8)
                 {
-                    gameplayDM = new StageDTO(StageType.Stage8);
+                    stageDTO = new StageDTO(StageType.Stage8);
                 }
 
                 //Started the random gameplay.
                 stageSelectScreenManager.ResetComponents();
 
-                GameplayScreen gameplayScreen = new GameplayScreen(base.Game, gameplayDM);
+                GameplayScreen gameplayScreen = new GameplayScreen(base.Game, stageDTO);
                 Game.Components.Add(gameplayScreen);
 
                 Game.Components.Remove(this);
