@@ -63,7 +63,7 @@ namespace ERS.Components.Screens.Storage
         private PlayerIndex playerIndex;
 
         /// <summary>
-        /// This is the result of the stoage request. Primarily, it is used to 
+        /// This is the result of the storage request. Primarily, it is used to 
         /// make sure the storage device is available.
         /// </summary>
         private IAsyncResult result;
@@ -81,7 +81,7 @@ namespace ERS.Components.Screens.Storage
 
         #region Fields
         /// <summary>
-        /// Flag for deveice fulling state.
+        /// Flag for device full state.
         /// </summary>
         private bool deviceFull = false;
 

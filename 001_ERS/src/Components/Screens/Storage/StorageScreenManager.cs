@@ -101,7 +101,7 @@ namespace ERS.Components.Screens.Storage {
         }
 
         /// <summary>
-        /// Update's the selection brackets based on input from the user.
+        /// Updates the selection brackets based on input from the user.
         /// </summary>
         /// <param name="selection">Yes or No</param>
         public void UpdateSelection(SelectionType selection) {
