@@ -43,7 +43,7 @@ namespace ERS.Components.Screens.Gameplay
 
         float responseRate = 0;
         float minimumResponseTime = 0;
-        float maximiumResponseTime = 0;
+        float maximumResponseTime = 0;
         float responseCorrectRate = 0;
 
         Dictionary<PlayerIndex, float> viResponseTimes = new Dictionary<PlayerIndex, float>();
@@ -83,21 +83,21 @@ namespace ERS.Components.Screens.Gameplay
             {
                 responseRate = EASY_RESPONSE_RATE;
                 minimumResponseTime = EASY_MIN_RESPONSE_TIME;
-                maximiumResponseTime = EASY_MAX_RESPONSE_TIME;
+                maximumResponseTime = EASY_MAX_RESPONSE_TIME;
                 responseCorrectRate = EASY_RESPONSE_CORRECT_RATE;
             }
             else if (difficulty == 1)
             {
                 responseRate = NORMAL_RESPONSE_RATE;
                 minimumResponseTime = NORMAL_MIN_RESPONSE_TIME;
-                maximiumResponseTime = NORMAL_MAX_RESPONSE_TIME;
+                maximumResponseTime = NORMAL_MAX_RESPONSE_TIME;
                 responseCorrectRate = NORMAL_RESPONSE_CORRECT_RATE;
             }
             else if (difficulty == 2)
             {
                 responseRate = HARD_RESPONSE_RATE;
                 minimumResponseTime = HARD_MIN_RESPONSE_TIME;
-                maximiumResponseTime = HARD_MAX_RESPONSE_TIME;
+                maximumResponseTime = HARD_MAX_RESPONSE_TIME;
                 responseCorrectRate = HARD_RESPONSE_CORRECT_RATE;
             }
 
@@ -124,7 +124,7 @@ namespace ERS.Components.Screens.Gameplay
                 {
                     // The upper bound of Next is exclusive, so a time equal to the maximum is
                     // never chosen. On hard difficulty this gives 750–999 ms.
-                    viResponseTimes[pi] = random.Next((int)minimumResponseTime, (int)maximiumResponseTime);
+                    viResponseTimes[pi] = random.Next((int)minimumResponseTime, (int)maximumResponseTime);
                     //Response is correct
                     int responseTest = random.Next(0, 101);
                     if (responseTest < responseCorrectRate)
