@@ -108,7 +108,7 @@ namespace ERS.Components.Screens.Gameplay
                     // Every slot from One to Four is rewritten, including slots nobody is playing,
                     // so stale times, wins and streaks from an earlier round are cleared for all
                     // four players.
-                    for (PlayerIndex i = (PlayerIndex)0; i <= PlayerIndex.Four; i++)
+                    for (PlayerIndex i = PlayerIndex.One; i <= PlayerIndex.Four; i++)
                     {
                         if (i != winner)
                         {
@@ -121,7 +121,7 @@ namespace ERS.Components.Screens.Gameplay
                             // TimerValue is divided by 1000 and truncated, so it is taken as
                             // milliseconds and stored as whole seconds; for example 12,750 becomes
                             // 12.
-                            GameData.Session.Players[i].Time = (int)((float)gameplayScreenManager.TimerValue / 1000.0f);
+                            GameData.Session.Players[i].Time = (int)(gameplayScreenManager.TimerValue / 1000.0f);
                             GameData.Session.Players[i].Winner = true;
 
                             // The streak stops at 99 and never goes above it; losers drop back to
@@ -150,7 +150,7 @@ namespace ERS.Components.Screens.Gameplay
             {
                 // Rumble and the Start check run for all four pad slots, not just active ones, so
                 // a slot that is not being smashed has its rumble switched off every frame.
-                for (PlayerIndex index = (PlayerIndex)0; index <= PlayerIndex.Four; index++)
+                for (PlayerIndex index = PlayerIndex.One; index <= PlayerIndex.Four; index++)
                 {
                     VirtualPadState state = GameData.Input.VirtualPadStates[index];
 
@@ -339,7 +339,7 @@ namespace ERS.Components.Screens.Gameplay
             // check for button pressing for all players not in claim
             if (gameplayScreenManager.ActiveQTEButton != -1)
             {
-                for (PlayerIndex index = (PlayerIndex)0; index <= PlayerIndex.Four; index++)
+                for (PlayerIndex index = PlayerIndex.One; index <= PlayerIndex.Four; index++)
                 {
                     // Once a player has made a claim, that player's later input is ignored for the
                     // rest of this button.
@@ -386,14 +386,14 @@ namespace ERS.Components.Screens.Gameplay
         /// </summary>
         private bool IsQTEButtonPressed(VirtualPadButtons buttons)
         {
-            bool b = false;
+            bool pressed = false;
 
-            if (gameplayScreenManager.ActiveQTEButton == 0 && InputState.IsPush(buttons.X)) { b = true; }
-            else if (gameplayScreenManager.ActiveQTEButton == 1 && InputState.IsPush(buttons.Y)) { b = true; }
-            else if (gameplayScreenManager.ActiveQTEButton == 2 && InputState.IsPush(buttons.B)) { b = true; }
-            else if (gameplayScreenManager.ActiveQTEButton == 3 && InputState.IsPush(buttons.A)) { b = true; }
+            if (gameplayScreenManager.ActiveQTEButton == GameplayScreenManager.X_BUTTON && InputState.IsPush(buttons.X)) { pressed = true; }
+            else if (gameplayScreenManager.ActiveQTEButton == GameplayScreenManager.Y_BUTTON && InputState.IsPush(buttons.Y)) { pressed = true; }
+            else if (gameplayScreenManager.ActiveQTEButton == GameplayScreenManager.B_BUTTON && InputState.IsPush(buttons.B)) { pressed = true; }
+            else if (gameplayScreenManager.ActiveQTEButton == GameplayScreenManager.A_BUTTON && InputState.IsPush(buttons.A)) { pressed = true; }
 
-            return b;
+            return pressed;
         }
 
         /// <summary>
@@ -402,14 +402,14 @@ namespace ERS.Components.Screens.Gameplay
         /// </summary>
         private bool IsWrongQTEButtonPressed(VirtualPadButtons buttons)
         {
-            bool b = false;
+            bool pressed = false;
 
-            if (gameplayScreenManager.ActiveQTEButton != 0 && InputState.IsPush(buttons.X)) { b = true; }
-            else if (gameplayScreenManager.ActiveQTEButton != 1 && InputState.IsPush(buttons.Y)) { b = true; }
-            else if (gameplayScreenManager.ActiveQTEButton != 2 && InputState.IsPush(buttons.B)) { b = true; }
-            else if (gameplayScreenManager.ActiveQTEButton != 3 && InputState.IsPush(buttons.A)) { b = true; }
+            if (gameplayScreenManager.ActiveQTEButton != GameplayScreenManager.X_BUTTON && InputState.IsPush(buttons.X)) { pressed = true; }
+            else if (gameplayScreenManager.ActiveQTEButton != GameplayScreenManager.Y_BUTTON && InputState.IsPush(buttons.Y)) { pressed = true; }
+            else if (gameplayScreenManager.ActiveQTEButton != GameplayScreenManager.B_BUTTON && InputState.IsPush(buttons.B)) { pressed = true; }
+            else if (gameplayScreenManager.ActiveQTEButton != GameplayScreenManager.A_BUTTON && InputState.IsPush(buttons.A)) { pressed = true; }
 
-            return b;
+            return pressed;
         }
 
         /// <summary>
