@@ -126,7 +126,7 @@ namespace ERS.Components.Screens.Gameplay
         private const string CHALLENGE_COUNTER_SEQUENCE_THREE_KEY = "Three";
         private const string CHALLENGE_COUNTER_SEQUENCE_FOUR_KEY = "Four";
 
-        //DummyCard Contants
+        //DummyCard Constants
         private const string DUMMY_CARD_SEQUENCE_ASSET = "Sequences/Gameplay/Cards/DummyCard";
 
         //ChampLabel Constants
@@ -655,7 +655,7 @@ namespace ERS.Components.Screens.Gameplay
                 }
                 else if (elapsedGameTime >= SHUFFLE_INTERVAL)
                 {
-                    shuffleCards();
+                    ShuffleCards();
 
                     // Walks the pile after shuffling. Cards 0 to 12 go to Player One, 13 to 25 to
                     // Two, 26 to 38 to Three, and the rest to Four. That is 13 each for a 52-card
@@ -932,17 +932,17 @@ namespace ERS.Components.Screens.Gameplay
                         this.ManagerState = ManagerStateType.Process;
                     }
 
-                    bool allInputRecieved = true;
+                    bool allInputReceived = true;
 
                     // The prompt can end early, once all four players have registered some input
                     // and their slap animations have finished.
                     for (PlayerIndex i = PlayerIndex.One; i <= PlayerIndex.Four; i++)
                     {
                         if (playerInput[i] == PlayerInput.None)
-                            allInputRecieved = false;
+                            allInputReceived = false;
                     }
                     UpdateSmash();
-                    if (allInputRecieved && ActiveRatAnimationsDone())
+                    if (allInputReceived && ActiveRatAnimationsDone())
                     {
                         HideQTEButton();
                         elapsedGameTime = 0;
@@ -1204,7 +1204,7 @@ namespace ERS.Components.Screens.Gameplay
                     {
                         cardPile.ElementAt(i).Animation.ChangeSequence(temp);
                         cardPile.ElementAt(i).UpdateShift(Vector2.Zero);
-                        (playerHands[challengePlayerIndex]).Add(cardPile.ElementAt(i));
+                        playerHands[challengePlayerIndex].Add(cardPile.ElementAt(i));
                     }
                     cardPile.Clear();
                     challengePlayerIndex = PlayerIndex.One;
@@ -1374,7 +1374,7 @@ namespace ERS.Components.Screens.Gameplay
         /// Fisher-Yates shuffle, swapping each slot from the end with a random slot at or below it.
         /// Depths are then reset in order, 0.00 to 0.51.
         /// </summary>
-        public void shuffleCards()
+        public void ShuffleCards()
         {
             Random r = new Random();
             // For each spot in the cardPile, pick a random item to swap into that spot.
