@@ -542,7 +542,7 @@ namespace ERS.Components.Screens.Gameplay
                         this.timerValue += (gameTime.ElapsedGameTime.Milliseconds);
                         // Converts milliseconds to whole seconds by dividing by 1000. For example
                         // 125400 ms becomes 125, shown as "2m 5s".
-                        timerText.ChangeText(TIMER_LABEL_TEXT + FormatTime(((int)(this.timerValue / SHUFFLE_INTERVAL)).ToString()));
+                        timerText.ChangeText(TIMER_LABEL_TEXT + FormatTime(((int)(this.timerValue / 1000f)).ToString()));
                     }
                 }
 
@@ -629,12 +629,12 @@ namespace ERS.Components.Screens.Gameplay
                 // A beep plays each time the whole-second value drops. For example, at 500 ms
                 // elapsed the value is (4000-500)/1000 = 3, which is below the ticker of 4, so the
                 // sound plays and the ticker becomes 3.
-                if ((int)((START_COUNTDOWN_VALUE - elapsedGameTime) / SHUFFLE_INTERVAL) < countdownTimerTicker)
+                if ((int)((START_COUNTDOWN_VALUE - elapsedGameTime) / 1000f) < countdownTimerTicker)
                 {
-                    countdownTimerTicker = (int)((START_COUNTDOWN_VALUE - elapsedGameTime) / SHUFFLE_INTERVAL);
+                    countdownTimerTicker = (int)((START_COUNTDOWN_VALUE - elapsedGameTime) / 1000f);
                     GameData.Sound.PlaySoundEffect("Countdown");
                 }
-                timerText.ChangeText(TIMER_START_LABEL_TEXT + (int)((START_COUNTDOWN_VALUE - elapsedGameTime) / SHUFFLE_INTERVAL));
+                timerText.ChangeText(TIMER_START_LABEL_TEXT + (int)((START_COUNTDOWN_VALUE - elapsedGameTime) / 1000f));
             }
         }
 
@@ -668,7 +668,7 @@ namespace ERS.Components.Screens.Gameplay
                         CardSequenceWrapper tempCard = cardPile[i];
                         // Each dealt card gets its own depth. For example, card 0 gets 0.52 and
                         // card 51 gets 0.571, so overlapping cards never share a depth.
-                        tempCard.UpdateDepth(0.52f + i / SHUFFLE_INTERVAL);
+                        tempCard.UpdateDepth(0.52f + i / 1000f);
                         if (i < 13)
                         {
                             temp = playerHands[PlayerIndex.One];
