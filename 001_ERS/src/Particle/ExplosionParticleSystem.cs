@@ -47,7 +47,7 @@ namespace ERS.Particle
             spriteBlendMode = BlendState.Additive;
 
             // A high draw order puts the burst above components with a lower order.
-            DrawOrder = 200;
+            DrawOrder = AdditiveDrawOrder;
         }
 
         /// <summary>

@@ -38,7 +38,7 @@ namespace ERS.Particle {
             spriteBlendMode = BlendState.AlphaBlend;
 
             // High draw order puts the smoke above lower-order screen components.
-            DrawOrder = 100;
+            DrawOrder = AlphaBlendDrawOrder;
         }
     }
 }

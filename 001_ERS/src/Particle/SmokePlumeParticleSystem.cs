@@ -44,7 +44,7 @@ namespace ERS.Particle
 
             // A high draw order keeps the smoke drawn after components with lower DrawOrder
             // values.
-            DrawOrder = 100;
+            DrawOrder = AlphaBlendDrawOrder;
         }
 
         protected override Vector2 PickRandomDirection()
