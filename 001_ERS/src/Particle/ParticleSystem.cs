@@ -91,12 +91,12 @@ namespace ERS.Particle
         protected string textureFilename;
 
         /// <summary>
-        /// The minimum value of the inital speed particle.
+        /// The minimum value of the initial speed particle.
         /// </summary>
         protected float minInitialSpeed;
 
         /// <summary>
-        /// The maximum value of the inital speed particle.
+        /// The maximum value of the initial speed particle.
         /// </summary>
         protected float maxInitialSpeed;
 
@@ -198,7 +198,7 @@ namespace ERS.Particle
         }
 
         /// <summary>
-        /// Load contet texture for rendering.
+        /// Load content texture for rendering.
         /// </summary>
         protected override void LoadContent()
         {
@@ -298,7 +298,7 @@ namespace ERS.Particle
         }
 
         /// <summary>
-        /// Update the effecte.
+        /// Update the effect.
         /// </summary>
         public override void Update(GameTime gameTime)
         {
