@@ -235,7 +235,7 @@ namespace ERS.Components.Entity
         /// <param name="rate">The variable which manages how close the end result will be the baseValue or the targetValue</param>
         /// <param name="targetValue">The target value to reach</param>
         /// <param name="baseValue">The starting value to reach</param>
-        private static float LinearInterporlation(float rate, float targetValue, float baseValue)
+        private static float LinearInterpolation(float rate, float targetValue, float baseValue)
         {
             // Rate 0 gives baseValue and 1 gives targetValue, e.g. rate 0.25 from 0 to 100 gives
             // 25.
@@ -276,7 +276,7 @@ namespace ERS.Components.Entity
         /// <param name="rate">The ratio.</param>
         /// <param name="targetValue">The target value.</param>
         /// <param name="baseValue">The base value.</param>
-        private static Vector2 ArcInterporlation(float rate, Vector2 targetValue, Vector2 baseValue)
+        private static Vector2 ArcInterpolation(float rate, Vector2 targetValue, Vector2 baseValue)
         {
             var distance = targetValue.X - baseValue.X;
             var temp = new Vector2(baseValue.X + distance / 2, targetValue.Y);
@@ -310,30 +310,30 @@ namespace ERS.Components.Entity
             if (interpolationType == 0)
             {
                 interpolatedPosition = new Vector2(
-                    (int)LinearInterporlation(rate, targetPosition.X, basePosition.X),
-                    (int)LinearInterporlation(rate, targetPosition.Y, basePosition.Y));
+                    (int)LinearInterpolation(rate, targetPosition.X, basePosition.X),
+                    (int)LinearInterpolation(rate, targetPosition.Y, basePosition.Y));
 
                 interpolatedOrigin = new Vector2(
-                    (int)LinearInterporlation(rate, targetOrigin.X, baseOrigin.X),
-                    (int)LinearInterporlation(rate, targetOrigin.Y, baseOrigin.Y));
+                    (int)LinearInterpolation(rate, targetOrigin.X, baseOrigin.X),
+                    (int)LinearInterpolation(rate, targetOrigin.Y, baseOrigin.Y));
 
-                interpolatedRotation = LinearInterporlation(rate, targetRotation, baseRotation);
+                interpolatedRotation = LinearInterpolation(rate, targetRotation, baseRotation);
 
                 interpolatedScale = new Vector2(
-                    LinearInterporlation(rate, targetScale.X, baseScale.X),
-                    LinearInterporlation(rate, targetScale.Y, baseScale.Y));
+                    LinearInterpolation(rate, targetScale.X, baseScale.X),
+                    LinearInterpolation(rate, targetScale.Y, baseScale.Y));
 
                 // Channels are blended as floats and cast back through byte. With rate in 0..1 the
                 // linear result stays within 0..255.
                 interpolatedColor = new Color(
-                    (int)((byte)LinearInterporlation(rate, targetColor.R, baseColor.R)),
-                    (int)((byte)LinearInterporlation(rate, targetColor.G, baseColor.G)),
-                    (int)((byte)LinearInterporlation(rate, targetColor.B, baseColor.B)),
-                    (int)((byte)LinearInterporlation(rate, targetColor.A, baseColor.A)));
+                    (int)((byte)LinearInterpolation(rate, targetColor.R, baseColor.R)),
+                    (int)((byte)LinearInterpolation(rate, targetColor.G, baseColor.G)),
+                    (int)((byte)LinearInterpolation(rate, targetColor.B, baseColor.B)),
+                    (int)((byte)LinearInterpolation(rate, targetColor.A, baseColor.A)));
             }
             else
             {
-                interpolatedPosition = ArcInterporlation(rate, targetPosition, basePosition);
+                interpolatedPosition = ArcInterpolation(rate, targetPosition, basePosition);
 
                 // The endpoints are repeated as previous and next values. With T = C = B = 0 this
                 // gives A = B = target - base and C = D = 0, so the spline is exactly linear.
