@@ -215,15 +215,13 @@ namespace ERS.Components.Entity
         {
             // targetTime is in milliseconds and must be above zero. At zero the rate is 0/0 (NaN),
             // never equals 1, and the animation never returns to Static.
-            var rate = 0.0f;
             // Milliseconds is only the millisecond part of the elapsed time (0-999), so a frame
             // longer than a second loses whole seconds. At 16 ms per frame a 250 ms target takes
             // about 16 frames.
             elapsedTime += gameTime.ElapsedGameTime.Milliseconds;
             if (elapsedTime > targetTime)
                 elapsedTime = targetTime;
-            rate = elapsedTime / targetTime;
-            return rate;
+            return elapsedTime / targetTime;
         }
 
         /// <summary>
@@ -254,20 +252,17 @@ namespace ERS.Components.Entity
         {
             // Cubic Hermite form in which A and B are the tangents at base and target. At rate 0
             // it returns baseValue. At rate 1 the terms sum to exactly targetValue.
-            float rate2, rate3, TCBParamA, TCBParamB, TCBParamC, TCBParamD;
-			float result;
+            float rateSquared, rateCubed, TCBParamA, TCBParamB, TCBParamC, TCBParamD;
 			
-			rate2 = rate * rate;
-			rate3 = rate * rate2;
+			rateSquared = rate * rate;
+			rateCubed = rate * rateSquared;
 			
 			TCBParamA = (tcbParam[0] * (baseValue - prevValue)) + (tcbParam[1] * (targetValue - baseValue));
 			TCBParamB = (tcbParam[2] * (targetValue - baseValue)) + (tcbParam[3] * (nextValue - targetValue));
 			
 			TCBParamC = 2.0f * baseValue   - 2.0f * targetValue + TCBParamA + TCBParamB;
 			TCBParamD = -3.0f * baseValue  + 3.0f * targetValue - 2.0f * TCBParamA - TCBParamB;
-			result = TCBParamC * rate3 + TCBParamD * rate2 + TCBParamA* rate + baseValue;
-						
-			return result;
+			return TCBParamC * rateCubed + TCBParamD * rateSquared + TCBParamA* rate + baseValue;
         }
 
         /// <summary>
