@@ -274,16 +274,16 @@ namespace ERS.Components.Entity
         private static Vector2 ArcInterpolation(float rate, Vector2 targetValue, Vector2 baseValue)
         {
             var distance = targetValue.X - baseValue.X;
-            var temp = new Vector2(baseValue.X + distance / 2, targetValue.Y);
+            var center = new Vector2(baseValue.X + distance / 2, targetValue.Y);
             var result = new Vector2(0, 0);
             // The angle sweeps from pi to 2pi around a centre at the X midpoint and the target's
             // Y, with a radius of half the X distance. The base's Y is never used, so the arc
             // starts at (base.X, target.Y). From X 0 to 100 at rate 0.5 the point is X 50, 50
             // pixels above target.Y, since screen Y grows downward.
-            var degree = MathHelper.Pi + MathHelper.Pi * rate;
+            var angle = MathHelper.Pi + MathHelper.Pi * rate;
 
-            result.X = (int)Math.Round((temp.X + distance / 2 * Math.Cos(degree)));
-            result.Y = (int)Math.Round((temp.Y + distance / 2 * Math.Sin(degree)));
+            result.X = (int)Math.Round((center.X + distance / 2 * Math.Cos(angle)));
+            result.Y = (int)Math.Round((center.Y + distance / 2 * Math.Sin(angle)));
 
             // For a left-to-right move these keep X inside base..target after rounding to whole
             // pixels.
