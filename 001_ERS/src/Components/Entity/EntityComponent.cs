@@ -321,10 +321,10 @@ namespace ERS.Components.Entity
                 // Channels are blended as floats and cast back through byte. With rate in 0..1 the
                 // linear result stays within 0..255.
                 interpolatedColor = new Color(
-                    (int)((byte)LinearInterpolation(rate, targetColor.R, baseColor.R)),
-                    (int)((byte)LinearInterpolation(rate, targetColor.G, baseColor.G)),
-                    (int)((byte)LinearInterpolation(rate, targetColor.B, baseColor.B)),
-                    (int)((byte)LinearInterpolation(rate, targetColor.A, baseColor.A)));
+                    (byte)LinearInterpolation(rate, targetColor.R, baseColor.R),
+                    (byte)LinearInterpolation(rate, targetColor.G, baseColor.G),
+                    (byte)LinearInterpolation(rate, targetColor.B, baseColor.B),
+                    (byte)LinearInterpolation(rate, targetColor.A, baseColor.A));
             }
             else
             {
@@ -344,10 +344,10 @@ namespace ERS.Components.Entity
                     SplineInterpolation(rate, baseScale.Y, baseScale.Y, targetScale.Y, targetScale.Y));
 
                 interpolatedColor = new Color(
-                    (int)((byte)SplineInterpolation(rate, baseColor.R, baseColor.R, targetColor.R, targetColor.R)),
-                    (int)((byte)SplineInterpolation(rate, baseColor.G, baseColor.G, targetColor.G, targetColor.G)),
-                    (int)((byte)SplineInterpolation(rate, baseColor.B, baseColor.B, targetColor.B, targetColor.B)),
-                    (int)((byte)SplineInterpolation(rate, baseColor.A, baseColor.A, targetColor.A, targetColor.A)));
+                    (byte)SplineInterpolation(rate, baseColor.R, baseColor.R, targetColor.R, targetColor.R),
+                    (byte)SplineInterpolation(rate, baseColor.G, baseColor.G, targetColor.G, targetColor.G),
+                    (byte)SplineInterpolation(rate, baseColor.B, baseColor.B, targetColor.B, targetColor.B),
+                    (byte)SplineInterpolation(rate, baseColor.A, baseColor.A, targetColor.A, targetColor.A));
             }
         }
 
