@@ -431,16 +431,11 @@ namespace ERS.Components.Entity
             if ((texture == null) || (texture.IsDisposed))
                 return;
 
-            // Build transform.
-            var transform = Matrix.CreateTranslation((interpolatedPosition.X + interpolatedOrigin.X),
-                                         (interpolatedPosition.Y + interpolatedOrigin.Y), 0.0f);
-
-            // The matrix holds only a translation, so this is interpolatedPosition +
-            // interpolatedOrigin. Draw subtracts the origin again, so rotation and scale pivot on
+            // The origin is added here and Draw subtracts it again, so rotation and scale pivot on
             // the origin while interpolatedPosition stays the unrotated top-left. Rotation is kept
             // in degrees and converted only here.
-            var position = new Vector2(transform.Translation.X,
-                              transform.Translation.Y);
+            var position = new Vector2(interpolatedPosition.X + interpolatedOrigin.X,
+                              interpolatedPosition.Y + interpolatedOrigin.Y);
 
             // Determine flip sprite effect.
             SpriteEffects spriteEffects = SpriteEffects.None;
@@ -453,7 +448,7 @@ namespace ERS.Components.Entity
                     textureRectangle,
                     interpolatedColor,
                     MathHelper.ToRadians(interpolatedRotation),
-                    new Vector2(interpolatedOrigin.X, interpolatedOrigin.Y),
+                    interpolatedOrigin,
                     interpolatedScale,
                     spriteEffects,
                     depth);
