@@ -72,17 +72,17 @@ namespace ERS.Components.Text
                 float rate = CalculateRate(gameTime);
 
                 currentColor = new Color(
-                    (byte)LinearInterporlation(rate, colorOn.R, colorOff.R),
-                    (byte)LinearInterporlation(rate, colorOn.G, colorOff.G),
-                    (byte)LinearInterporlation(rate, colorOn.B, colorOff.B),
-                    (byte)LinearInterporlation(rate, colorOn.A, colorOff.A)
+                    (byte)LinearInterpolation(rate, colorOn.R, colorOff.R),
+                    (byte)LinearInterpolation(rate, colorOn.G, colorOff.G),
+                    (byte)LinearInterpolation(rate, colorOn.B, colorOff.B),
+                    (byte)LinearInterpolation(rate, colorOn.A, colorOff.A)
                 );
 
                 currentShadowColor = new Color(
-                    (byte)LinearInterporlation(rate, shadowColorOn.R, shadowColorOff.R),
-                    (byte)LinearInterporlation(rate, shadowColorOn.G, shadowColorOff.G),
-                    (byte)LinearInterporlation(rate, shadowColorOn.B, shadowColorOff.B),
-                    (byte)LinearInterporlation(rate, shadowColorOn.A, shadowColorOff.A)
+                    (byte)LinearInterpolation(rate, shadowColorOn.R, shadowColorOff.R),
+                    (byte)LinearInterpolation(rate, shadowColorOn.G, shadowColorOff.G),
+                    (byte)LinearInterpolation(rate, shadowColorOn.B, shadowColorOff.B),
+                    (byte)LinearInterpolation(rate, shadowColorOn.A, shadowColorOff.A)
                 );
             }
         }
@@ -117,8 +117,6 @@ namespace ERS.Components.Text
 
         private float CalculateRate(GameTime gameTime)
         {
-            float rate = 0;
-
             if (!negativeRate)
             {
                 elapsedTime += gameTime.ElapsedGameTime.Milliseconds;
@@ -143,12 +141,10 @@ namespace ERS.Components.Text
             }
 
             // An interval of 0 makes this 0/0 and gives NaN.
-            rate = elapsedTime / interval;
-
-            return rate;
+            return elapsedTime / interval;
         }
 
-        private static float LinearInterporlation(float rate, float targetValue, float baseValue)
+        private static float LinearInterpolation(float rate, float targetValue, float baseValue)
         {
             // A rate of 1 gives the target (on) value and a rate of 0 gives the base (off) value.
             // For example, at rate 0.25 with on 255 and off 0 the result is 63.75, which the byte
