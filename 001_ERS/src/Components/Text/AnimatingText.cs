@@ -93,13 +93,11 @@ namespace ERS.Components.Text
             // stays fixed. For example, going from 100 to 60 width at scale 1 moves X right by 20.
             if (font.MeasureString(this.text).X > font.MeasureString(text).X)
             {
-                float calc = ((font.MeasureString(this.text).X * scale) - (font.MeasureString(text).X * scale)) / 2;
-                this.position.X += calc;
+                this.position.X += ((font.MeasureString(this.text).X * scale) - (font.MeasureString(text).X * scale)) / 2;
             }
             else
             {
-                float calc = ((font.MeasureString(text).X * scale) - (font.MeasureString(this.text).X * scale)) / 2;
-                this.position.X -= calc;
+                this.position.X -= ((font.MeasureString(text).X * scale) - (font.MeasureString(this.text).X * scale)) / 2;
             }
             this.text = text;
         }
