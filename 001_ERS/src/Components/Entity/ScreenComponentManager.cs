@@ -80,7 +80,7 @@ namespace ERS.Components.Entity {
         /// The row step of the tile cursor, +1 or -1. It flips each time the cursor passes the top
         /// or bottom row, and is reset to 1 when a tile pass ends.
         /// </summary>
-        private int xDirection = 1;
+        private int rowDirection = 1;
         private float transitionRotation = 0;
         private float transitionScale = 1;
         /// <summary>
@@ -704,24 +704,24 @@ namespace ERS.Components.Entity {
                 if (elapsedGameTime > TRANSITION_INTERVAL_TILE) {
                     transitionTracker[(int)transitionTrackerIndex.Y, (int)transitionTrackerIndex.X] =
                         false;
-                    transitionTrackerIndex.Y += xDirection;
+                    transitionTrackerIndex.Y += rowDirection;
                     // At the bottom of a column the cursor moves to the next column, reverses, and
                     // steps back to row 11. At the top, Y is -1, so it moves over, reverses and
                     // steps to row 0.
                     if (transitionTrackerIndex.Y == TILE_ROWS) {
                         transitionTrackerIndex.X += 1;
-                        xDirection *= -1;
-                        transitionTrackerIndex.Y += xDirection;
+                        rowDirection *= -1;
+                        transitionTrackerIndex.Y += rowDirection;
                     } else if (transitionTrackerIndex.Y < 0) {
                         transitionTrackerIndex.X += 1;
-                        xDirection *= -1;
-                        transitionTrackerIndex.Y += xDirection;
+                        rowDirection *= -1;
+                        transitionTrackerIndex.Y += rowDirection;
                     }
                     elapsedGameTime = 0;
                     // After column 11 the cursor is reset to (0, 0) going down, so the matching On
                     // pass starts from the same corner.
                     if (transitionTrackerIndex.X >= TILE_COLUMNS) {
-                        xDirection = 1;
+                        rowDirection = 1;
                         transitionTrackerIndex = Vector2.Zero;
                         TransitionState = TransitionStateType.Ready;
                         elapsedGameTime = 0;
@@ -798,19 +798,19 @@ namespace ERS.Components.Entity {
                     // Mirror of the Off pass, re-showing bricks in the same serpentine order.
                     transitionTracker[(int)transitionTrackerIndex.Y, (int)transitionTrackerIndex.X] =
                         true;
-                    transitionTrackerIndex.Y += xDirection;
+                    transitionTrackerIndex.Y += rowDirection;
                     if (transitionTrackerIndex.Y == TILE_ROWS) {
                         transitionTrackerIndex.X += 1;
-                        xDirection *= -1;
-                        transitionTrackerIndex.Y += xDirection;
+                        rowDirection *= -1;
+                        transitionTrackerIndex.Y += rowDirection;
                     } else if (transitionTrackerIndex.Y < 0) {
                         transitionTrackerIndex.X += 1;
-                        xDirection *= -1;
-                        transitionTrackerIndex.Y += xDirection;
+                        rowDirection *= -1;
+                        transitionTrackerIndex.Y += rowDirection;
                     }
                     elapsedGameTime = 0;
                     if (transitionTrackerIndex.X >= TILE_COLUMNS) {
-                        xDirection = 1;
+                        rowDirection = 1;
                         transitionTrackerIndex = Vector2.Zero;
                         // This path does not re-arm transitionHold, unlike the rotate and scale On
                         // paths.
