@@ -65,12 +65,12 @@ namespace ERS.Components.Entity {
         /// LoadContent and never change, and only the visibility flags in transitionTracker
         /// animate.
         /// </summary>
-        private Vector2[,] transitionPositions = new Vector2[12, 12];
+        private Vector2[,] transitionPositions = new Vector2[TILE_ROWS, TILE_COLUMNS];
         /// <summary>
         /// True means the brick in that cell is drawn. All cells start true in LoadContent, so a
         /// screen opens fully covered until its Off transition clears them.
         /// </summary>
-        private bool[,] transitionTracker = new bool[12, 12];
+        private bool[,] transitionTracker = new bool[TILE_ROWS, TILE_COLUMNS];
         /// <summary>
         /// Cursor for the tile transition. Y is the row and X the column, and it walks the grid in
         /// a serpentine order down one column and up the next.
