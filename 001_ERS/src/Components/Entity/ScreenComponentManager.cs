@@ -218,8 +218,8 @@ namespace ERS.Components.Entity {
 
         private const string SELECTION_BRACKET_ASSET = @"Textures/Common/png/SelectionBracket";
         /// <summary>
-        /// Size passed to each selection bracket. LoadContent also uses the literal 25 by 25 source
-        /// rectangle, so both must change together.
+        /// Size passed to each selection bracket, and the size of its source rectangle in
+        /// LoadContent.
         /// </summary>
         private const int SELECTION_BRACKET_WIDTH = 25;
         private const int SELECTION_BRACKET_HEIGHT = 25;
@@ -445,8 +445,8 @@ namespace ERS.Components.Entity {
             // A 25 by 25 source rectangle with origin (12, 12), the integer centre, so brackets
             // position and rotate around their middle.
             Rectangle selectionBracketRectangle = new Rectangle(0, 0,
-                25,
-                25);
+                SELECTION_BRACKET_WIDTH,
+                SELECTION_BRACKET_HEIGHT);
             Vector2 selectionBracketOrigin = new Vector2(
                 12,
                 12);
