@@ -452,38 +452,34 @@ namespace ERS.Components.Entity {
                 12);
             // The four brackets are stored in the order UpperLeft, UpperRight, LowerRight,
             // LowerLeft. Add, Update and RemoveSelectionBrackets all assume exactly four entries.
-            SelectionBracketEntity selectionBracketEntity1 = new SelectionBracketEntity(
+            selectionBrackets[0] = new SelectionBracketEntity(
                 selectionBracketTexture,
                 selectionBracketRectangle,
                 Vector2.Zero,
                 selectionBracketOrigin, Color.White,
                 0, 0, 0, 0, BracketType.UpperLeft,
                 SELECTION_BRACKET_WIDTH, SELECTION_BRACKET_HEIGHT);
-            selectionBrackets[0] = selectionBracketEntity1;
-            SelectionBracketEntity selectionBracketEntity2 = new SelectionBracketEntity(
+            selectionBrackets[1] = new SelectionBracketEntity(
                 selectionBracketTexture,
                 selectionBracketRectangle,
                 Vector2.Zero,
                 selectionBracketOrigin, Color.White,
                 0, 0, 0, 0, BracketType.UpperRight,
                 SELECTION_BRACKET_WIDTH, SELECTION_BRACKET_HEIGHT);
-            selectionBrackets[1] = selectionBracketEntity2;
-            SelectionBracketEntity selectionBracketEntity3 = new SelectionBracketEntity(
+            selectionBrackets[2] = new SelectionBracketEntity(
                 selectionBracketTexture,
                 selectionBracketRectangle,
                 Vector2.Zero,
                 selectionBracketOrigin, Color.White,
                 0, 0, 0, 0, BracketType.LowerRight,
                 SELECTION_BRACKET_WIDTH, SELECTION_BRACKET_HEIGHT);
-            selectionBrackets[2] = selectionBracketEntity3;
-            SelectionBracketEntity selectionBracketEntity4 = new SelectionBracketEntity(
+            selectionBrackets[3] = new SelectionBracketEntity(
                 selectionBracketTexture,
                 selectionBracketRectangle,
                 Vector2.Zero,
                 selectionBracketOrigin, Color.White,
                 0, 0, 0, 0, BracketType.LowerLeft,
                 SELECTION_BRACKET_WIDTH, SELECTION_BRACKET_HEIGHT);
-            selectionBrackets[3] = selectionBracketEntity4;
 
             //  Call the base class
             base.LoadContent();
