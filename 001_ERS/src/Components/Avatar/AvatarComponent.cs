@@ -364,7 +364,7 @@ namespace ERS.Components.Avatar
         /// </summary>
         public void ManualDraw(GameTime gameTime)
         {
-            // Draw the avatar the avatar is visible
+            // Draw the avatar if the avatar is visible
             for (PlayerIndex playerIndex = PlayerIndex.One; playerIndex <= PlayerIndex.Four;
                 playerIndex++)
             {
@@ -394,7 +394,7 @@ namespace ERS.Components.Avatar
         }
 
         /// <summary>
-        /// Make a specific avatar disappear, if they they will leave for a specific screen
+        /// Make a specific avatar disappear, if they will leave for a specific screen
         /// </summary>
         public void HideAvatar(PlayerIndex playerIndex)
         {
