@@ -278,7 +278,7 @@ namespace ERS.Components.Entity {
         protected const string RAT_SEQUENCE_RECORDS_FALL_KEY = "RecordsFall";
         protected const string RAT_SEQUENCE_OPTIONS_PEEK_KEY = "OptionsPeek";
         protected const string RAT_SEQUENCE_GP_DIZZY_KEY = "GPDizzy";
-        protected const string RAT_SEQUENCE_GP_SICK = "GPSick";
+        protected const string RAT_SEQUENCE_GP_SICK_KEY = "GPSick";
         protected const string RAT_SEQUENCE_GP_NORMAL_KEY = "GPNormal";
         protected const string RAT_SEQUENCE_GP_JUMP_KEY = "GPJump";
         protected const string RAT_SEQUENCE_GP_FLIP_KEY = "GPFlip";

@@ -827,10 +827,10 @@ namespace ERS.Components.Screens.Gameplay
                 }
                 else if (playerHands[i].Count > 0)
                 {
-                    if (!this.Rats[i].ActiveSequenceKey.Equals(RAT_SEQUENCE_GP_SICK))
+                    if (!this.Rats[i].ActiveSequenceKey.Equals(RAT_SEQUENCE_GP_SICK_KEY))
                     {
                         GameData.Avatar.UseCryingAnimation(i);
-                        this.Rats[i].ChangeSequence(RAT_SEQUENCE_GP_SICK);
+                        this.Rats[i].ChangeSequence(RAT_SEQUENCE_GP_SICK_KEY);
                     }
                 }
                 else if (playerHands[i].Count <= 0)
