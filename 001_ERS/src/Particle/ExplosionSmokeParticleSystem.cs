@@ -31,7 +31,7 @@ namespace ERS.Particle {
             minNumParticles = 10;
             maxNumParticles = 20;
 
-            // Each particle spins up to a quarter turn per second either way.
+            // Each particle spins up to an eighth of a turn per second either way.
             minRotationSpeed = -MathHelper.PiOver4;
             maxRotationSpeed = MathHelper.PiOver4;
 

@@ -53,7 +53,7 @@ namespace ERS.Particle
         private Vector2 origin;
 
         /// <summary>
-        /// How many effect used in this particle system.
+        /// How many effects are used in this particle system.
         /// </summary>
         private int howManyEffects;
 
@@ -131,12 +131,12 @@ namespace ERS.Particle
         protected float maxLifetime;
 
         /// <summary>
-        /// The minimal value of particle.
+        /// The minimum value of the scale particle.
         /// </summary>
         protected float minScale;
 
         /// <summary>
-        /// The maximum value of particle.
+        /// The maximum value of the scale particle.
         /// </summary>
         protected float maxScale;
 
@@ -288,7 +288,7 @@ namespace ERS.Particle
         }
 
         /// <summary>
-        /// Get a random angle.
+        /// Get a random direction.
         /// </summary>
         protected virtual Vector2 PickRandomDirection()
         {
