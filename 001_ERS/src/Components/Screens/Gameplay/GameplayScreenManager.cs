@@ -704,9 +704,8 @@ namespace ERS.Components.Screens.Gameplay
             }
             else if (dealingCards == true)
             {
-                // Despite its name, this stays true only when every card in every hand has
-                // finished animating.
-                bool cardsStillDealing = true;
+                // Stays true only when every card in every hand has finished animating.
+                bool allCardsDealt = true;
 
                 for (PlayerIndex i = PlayerIndex.One; i <= PlayerIndex.Four; i++)
                 {
@@ -714,11 +713,11 @@ namespace ERS.Components.Screens.Gameplay
                     {
                         if (!playerHands[i][j].Animation.GetActiveSequence().Done)
                         {
-                            cardsStillDealing = false;
+                            allCardsDealt = false;
                         }
                     }
                 }
-                if (cardsStillDealing == true)
+                if (allCardsDealt == true)
                 {
                     // Clears any input left over from before the deal, so no player starts with a
                     // recorded claim.
@@ -1228,10 +1227,10 @@ namespace ERS.Components.Screens.Gameplay
                     // cards.
                     if (challengeCounter == -1 || currentPlayerIndex == challengePlayerIndex)
                     {
-                        bool nextPlayer = false;
+                        bool nextPlayerFound = false;
                         // Skips players with empty hands. It stops at the first player after the
                         // current one who still has cards.
-                        while (!nextPlayer)
+                        while (!nextPlayerFound)
                         {
                             if (currentPlayerIndex == PlayerIndex.One)
                             {
@@ -1251,7 +1250,7 @@ namespace ERS.Components.Screens.Gameplay
                             }
                             if (PlayerHasCards(currentPlayerIndex))
                             {
-                                nextPlayer = true;
+                                nextPlayerFound = true;
                             }
                         }
                     }
