@@ -106,7 +106,7 @@ namespace ERS.Components.Screens.Gameplay
         private const string TURN_SEQUENCE_PLAYER4_KEY = "Player4";
         private const string TURN_SEQUENCE_CARDPILE_KEY = "CardPile";
 
-        //Player Hand Offset
+        //Card Pile Offset
         private const float CARD_PILE_SHIFT = 10;
 
         //Timer Text Constants
@@ -232,7 +232,7 @@ namespace ERS.Components.Screens.Gameplay
         /// </summary>
         private PlayerIndex challengePlayerIndex = PlayerIndex.One;
 
-        //Player Timers and Input Dictionaries
+        //Player Input Dictionary
         private Dictionary<PlayerIndex, PlayerInput> playerInput;
 
         //Dummy Card
