@@ -413,7 +413,7 @@ namespace ERS.Components.Screens.Gameplay
         }
 
         /// <summary>
-        /// Handles the updating of to the next screen component.
+        /// Handles the updating to the next screen component.
         /// </summary>
         /// <param name="gameTime"></param>
         private void UpdateToNextScreen(GameTime gameTime)
@@ -438,7 +438,7 @@ namespace ERS.Components.Screens.Gameplay
         }
 
         /// <summary>
-        /// Handles the updating of to the title screen component.
+        /// Handles the updating to the title screen component.
         /// </summary>
         private void UpdateToTitleScreen()
         {
