@@ -53,35 +53,35 @@ namespace ERS.Components.Screens.Records {
 		private SequenceEntity timeFirstLabel;
 		private SequenceEntity timeSecondLabel;
 		private SequenceEntity timeThirdLabel;
-		private SequenceEntity timeGamerTag1Label;
-		private SequenceEntity timeGamerTag2Label;
-		private SequenceEntity timeGamerTag3Label;
-		private SequenceEntity timeScore1Label;
-		private SequenceEntity timeScore2Label;
-		private SequenceEntity timeScore3Label;
+		private SequenceEntity timeGamerTag1Bar;
+		private SequenceEntity timeGamerTag2Bar;
+		private SequenceEntity timeGamerTag3Bar;
+		private SequenceEntity timeScore1Bar;
+		private SequenceEntity timeScore2Bar;
+		private SequenceEntity timeScore3Bar;
 		private SequenceEntity bestWinStreaksLabel;
 		private SequenceEntity winStreakFirstLabel;
 		private SequenceEntity winStreakSecondLabel;
 		private SequenceEntity winStreakThirdLabel;
-		private SequenceEntity winStreakGamerTag1Label;
-		private SequenceEntity winStreakGamerTag2Label;
-		private SequenceEntity winStreakGamerTag3Label;
-		private SequenceEntity winStreakScore1Label;
-		private SequenceEntity winStreakScore2Label;
-		private SequenceEntity winStreakScore3Label;
+		private SequenceEntity winStreakGamerTag1Bar;
+		private SequenceEntity winStreakGamerTag2Bar;
+		private SequenceEntity winStreakGamerTag3Bar;
+		private SequenceEntity winStreakScore1Bar;
+		private SequenceEntity winStreakScore2Bar;
+		private SequenceEntity winStreakScore3Bar;
 
-		private TextBarSequenceWrapper timeGamerTag1LabelText;
-		private TextBarSequenceWrapper timeGamerTag2LabelText;
-		private TextBarSequenceWrapper timeGamerTag3LabelText;
-		private TextBarSequenceWrapper timeScore1LabelText;
-		private TextBarSequenceWrapper timeScore2LabelText;
-		private TextBarSequenceWrapper timeScore3LabelText;
-		private TextBarSequenceWrapper winStreakGamerTag1LabelText;
-		private TextBarSequenceWrapper winStreakGamerTag2LabelText;
-		private TextBarSequenceWrapper winStreakGamerTag3LabelText;
-		private TextBarSequenceWrapper winStreakScore1LabelText;
-		private TextBarSequenceWrapper winStreakScore2LabelText;
-		private TextBarSequenceWrapper winStreakScore3LabelText;
+		private TextBarSequenceWrapper timeGamerTag1BarText;
+		private TextBarSequenceWrapper timeGamerTag2BarText;
+		private TextBarSequenceWrapper timeGamerTag3BarText;
+		private TextBarSequenceWrapper timeScore1BarText;
+		private TextBarSequenceWrapper timeScore2BarText;
+		private TextBarSequenceWrapper timeScore3BarText;
+		private TextBarSequenceWrapper winStreakGamerTag1BarText;
+		private TextBarSequenceWrapper winStreakGamerTag2BarText;
+		private TextBarSequenceWrapper winStreakGamerTag3BarText;
+		private TextBarSequenceWrapper winStreakScore1BarText;
+		private TextBarSequenceWrapper winStreakScore2BarText;
+		private TextBarSequenceWrapper winStreakScore3BarText;
 
 		/// <summary>
 		/// These copies are filled once in the constructor, so later changes to GameData.SaveData
@@ -160,37 +160,37 @@ namespace ERS.Components.Screens.Records {
 
 			// Bar entities are not added to SequenceEntities. They are reached only through their
 			// wrappers in ScreenTextBars.
-			this.timeGamerTag1Label = Game.Content.Load<SequenceEntity>(TIME_GAMER_TAG1_BAR_SEQUENCE_ASSET);
-			this.timeGamerTag1Label.ChangeSequence(STATIC_SEQUENCE_IDLE_KEY);
-			this.timeGamerTag1LabelText = new TextBarSequenceWrapper(timeGamerTag1Label, Font, timeGamerTag1);
-			ScreenTextBars.Add(timeGamerTag1LabelText);
+			this.timeGamerTag1Bar = Game.Content.Load<SequenceEntity>(TIME_GAMER_TAG1_BAR_SEQUENCE_ASSET);
+			this.timeGamerTag1Bar.ChangeSequence(STATIC_SEQUENCE_IDLE_KEY);
+			this.timeGamerTag1BarText = new TextBarSequenceWrapper(timeGamerTag1Bar, Font, timeGamerTag1);
+			ScreenTextBars.Add(timeGamerTag1BarText);
 
-			this.timeGamerTag2Label = Game.Content.Load<SequenceEntity>(TIME_GAMER_TAG2_BAR_SEQUENCE_ASSET);
-			this.timeGamerTag2Label.ChangeSequence(STATIC_SEQUENCE_IDLE_KEY);
-			this.timeGamerTag2LabelText = new TextBarSequenceWrapper(timeGamerTag2Label, Font, timeGamerTag2);
-			ScreenTextBars.Add(timeGamerTag2LabelText);
+			this.timeGamerTag2Bar = Game.Content.Load<SequenceEntity>(TIME_GAMER_TAG2_BAR_SEQUENCE_ASSET);
+			this.timeGamerTag2Bar.ChangeSequence(STATIC_SEQUENCE_IDLE_KEY);
+			this.timeGamerTag2BarText = new TextBarSequenceWrapper(timeGamerTag2Bar, Font, timeGamerTag2);
+			ScreenTextBars.Add(timeGamerTag2BarText);
 
-			this.timeGamerTag3Label = Game.Content.Load<SequenceEntity>(TIME_GAMER_TAG3_BAR_SEQUENCE_ASSET);
-			this.timeGamerTag3Label.ChangeSequence(STATIC_SEQUENCE_IDLE_KEY);
-			this.timeGamerTag3LabelText = new TextBarSequenceWrapper(timeGamerTag3Label, Font, timeGamerTag3);
-			ScreenTextBars.Add(timeGamerTag3LabelText);
+			this.timeGamerTag3Bar = Game.Content.Load<SequenceEntity>(TIME_GAMER_TAG3_BAR_SEQUENCE_ASSET);
+			this.timeGamerTag3Bar.ChangeSequence(STATIC_SEQUENCE_IDLE_KEY);
+			this.timeGamerTag3BarText = new TextBarSequenceWrapper(timeGamerTag3Bar, Font, timeGamerTag3);
+			ScreenTextBars.Add(timeGamerTag3BarText);
 
-			this.timeScore1Label = Game.Content.Load<SequenceEntity>(TIME_SCORE1_BAR_SEQUENCE_ASSET);
-			this.timeScore1Label.ChangeSequence(STATIC_SEQUENCE_IDLE_KEY);
+			this.timeScore1Bar = Game.Content.Load<SequenceEntity>(TIME_SCORE1_BAR_SEQUENCE_ASSET);
+			this.timeScore1Bar.ChangeSequence(STATIC_SEQUENCE_IDLE_KEY);
 			// Time scores go through FormatTime, while win streak scores below are shown exactly
 			// as saved.
-			this.timeScore1LabelText = new TextBarSequenceWrapper(timeScore1Label, Font, FormatTime(timeScore1));
-			ScreenTextBars.Add(timeScore1LabelText);
+			this.timeScore1BarText = new TextBarSequenceWrapper(timeScore1Bar, Font, FormatTime(timeScore1));
+			ScreenTextBars.Add(timeScore1BarText);
 
-			this.timeScore2Label = Game.Content.Load<SequenceEntity>(TIME_SCORE2_BAR_SEQUENCE_ASSET);
-			this.timeScore2Label.ChangeSequence(STATIC_SEQUENCE_IDLE_KEY);
-			this.timeScore2LabelText = new TextBarSequenceWrapper(timeScore2Label, Font, FormatTime(timeScore2));
-			ScreenTextBars.Add(timeScore2LabelText);
+			this.timeScore2Bar = Game.Content.Load<SequenceEntity>(TIME_SCORE2_BAR_SEQUENCE_ASSET);
+			this.timeScore2Bar.ChangeSequence(STATIC_SEQUENCE_IDLE_KEY);
+			this.timeScore2BarText = new TextBarSequenceWrapper(timeScore2Bar, Font, FormatTime(timeScore2));
+			ScreenTextBars.Add(timeScore2BarText);
 
-			this.timeScore3Label = Game.Content.Load<SequenceEntity>(TIME_SCORE3_BAR_SEQUENCE_ASSET);
-			this.timeScore3Label.ChangeSequence(STATIC_SEQUENCE_IDLE_KEY);
-			this.timeScore3LabelText = new TextBarSequenceWrapper(timeScore3Label, Font, FormatTime(timeScore3));
-			ScreenTextBars.Add(timeScore3LabelText);
+			this.timeScore3Bar = Game.Content.Load<SequenceEntity>(TIME_SCORE3_BAR_SEQUENCE_ASSET);
+			this.timeScore3Bar.ChangeSequence(STATIC_SEQUENCE_IDLE_KEY);
+			this.timeScore3BarText = new TextBarSequenceWrapper(timeScore3Bar, Font, FormatTime(timeScore3));
+			ScreenTextBars.Add(timeScore3BarText);
 
 			this.bestWinStreaksLabel = Game.Content.Load<SequenceEntity>(BEST_WIN_STREAKS_LABEL_SEQUENCE_ASSET);
 			this.bestWinStreaksLabel.ChangeSequence(STATIC_SEQUENCE_IDLE_KEY);
@@ -208,35 +208,35 @@ namespace ERS.Components.Screens.Records {
 			this.winStreakThirdLabel.ChangeSequence(STATIC_SEQUENCE_IDLE_KEY);
 			SequenceEntities.Add(winStreakThirdLabel);
 
-			this.winStreakGamerTag1Label = Game.Content.Load<SequenceEntity>(WIN_STREAK_GAMER_TAG1_BAR_SEQUENCE_ASSET);
-			this.winStreakGamerTag1Label.ChangeSequence(STATIC_SEQUENCE_IDLE_KEY);
-			this.winStreakGamerTag1LabelText = new TextBarSequenceWrapper(winStreakGamerTag1Label, Font, winStreakGamerTag1);
-			ScreenTextBars.Add(winStreakGamerTag1LabelText);
+			this.winStreakGamerTag1Bar = Game.Content.Load<SequenceEntity>(WIN_STREAK_GAMER_TAG1_BAR_SEQUENCE_ASSET);
+			this.winStreakGamerTag1Bar.ChangeSequence(STATIC_SEQUENCE_IDLE_KEY);
+			this.winStreakGamerTag1BarText = new TextBarSequenceWrapper(winStreakGamerTag1Bar, Font, winStreakGamerTag1);
+			ScreenTextBars.Add(winStreakGamerTag1BarText);
 
-			this.winStreakGamerTag2Label = Game.Content.Load<SequenceEntity>(WIN_STREAK_GAMER_TAG2_BAR_SEQUENCE_ASSET);
-			this.winStreakGamerTag2Label.ChangeSequence(STATIC_SEQUENCE_IDLE_KEY);
-			this.winStreakGamerTag2LabelText = new TextBarSequenceWrapper(winStreakGamerTag2Label, Font, winStreakGamerTag2);
-			ScreenTextBars.Add(winStreakGamerTag2LabelText);
+			this.winStreakGamerTag2Bar = Game.Content.Load<SequenceEntity>(WIN_STREAK_GAMER_TAG2_BAR_SEQUENCE_ASSET);
+			this.winStreakGamerTag2Bar.ChangeSequence(STATIC_SEQUENCE_IDLE_KEY);
+			this.winStreakGamerTag2BarText = new TextBarSequenceWrapper(winStreakGamerTag2Bar, Font, winStreakGamerTag2);
+			ScreenTextBars.Add(winStreakGamerTag2BarText);
 
-			this.winStreakGamerTag3Label = Game.Content.Load<SequenceEntity>(WIN_STREAK_GAMER_TAG3_BAR_SEQUENCE_ASSET);
-			this.winStreakGamerTag3Label.ChangeSequence(STATIC_SEQUENCE_IDLE_KEY);
-			this.winStreakGamerTag3LabelText = new TextBarSequenceWrapper(winStreakGamerTag3Label, Font, winStreakGamerTag3);
-			ScreenTextBars.Add(winStreakGamerTag3LabelText);
+			this.winStreakGamerTag3Bar = Game.Content.Load<SequenceEntity>(WIN_STREAK_GAMER_TAG3_BAR_SEQUENCE_ASSET);
+			this.winStreakGamerTag3Bar.ChangeSequence(STATIC_SEQUENCE_IDLE_KEY);
+			this.winStreakGamerTag3BarText = new TextBarSequenceWrapper(winStreakGamerTag3Bar, Font, winStreakGamerTag3);
+			ScreenTextBars.Add(winStreakGamerTag3BarText);
 
-			this.winStreakScore1Label = Game.Content.Load<SequenceEntity>(WIN_STREAK_SCORE1_BAR_SEQUENCE_ASSET);
-			this.winStreakScore1Label.ChangeSequence(STATIC_SEQUENCE_IDLE_KEY);
-			this.winStreakScore1LabelText = new TextBarSequenceWrapper(winStreakScore1Label, Font, winStreakScore1);
-			ScreenTextBars.Add(winStreakScore1LabelText);
+			this.winStreakScore1Bar = Game.Content.Load<SequenceEntity>(WIN_STREAK_SCORE1_BAR_SEQUENCE_ASSET);
+			this.winStreakScore1Bar.ChangeSequence(STATIC_SEQUENCE_IDLE_KEY);
+			this.winStreakScore1BarText = new TextBarSequenceWrapper(winStreakScore1Bar, Font, winStreakScore1);
+			ScreenTextBars.Add(winStreakScore1BarText);
 
-			this.winStreakScore2Label = Game.Content.Load<SequenceEntity>(WIN_STREAK_SCORE2_BAR_SEQUENCE_ASSET);
-			this.winStreakScore2Label.ChangeSequence(STATIC_SEQUENCE_IDLE_KEY);
-			this.winStreakScore2LabelText = new TextBarSequenceWrapper(winStreakScore2Label, Font, winStreakScore2);
-			ScreenTextBars.Add(winStreakScore2LabelText);
+			this.winStreakScore2Bar = Game.Content.Load<SequenceEntity>(WIN_STREAK_SCORE2_BAR_SEQUENCE_ASSET);
+			this.winStreakScore2Bar.ChangeSequence(STATIC_SEQUENCE_IDLE_KEY);
+			this.winStreakScore2BarText = new TextBarSequenceWrapper(winStreakScore2Bar, Font, winStreakScore2);
+			ScreenTextBars.Add(winStreakScore2BarText);
 
-			this.winStreakScore3Label = Game.Content.Load<SequenceEntity>(WIN_STREAK_SCORE3_BAR_SEQUENCE_ASSET);
-			this.winStreakScore3Label.ChangeSequence(STATIC_SEQUENCE_IDLE_KEY);
-			this.winStreakScore3LabelText = new TextBarSequenceWrapper(winStreakScore3Label, Font, winStreakScore3);
-			ScreenTextBars.Add(winStreakScore3LabelText);
+			this.winStreakScore3Bar = Game.Content.Load<SequenceEntity>(WIN_STREAK_SCORE3_BAR_SEQUENCE_ASSET);
+			this.winStreakScore3Bar.ChangeSequence(STATIC_SEQUENCE_IDLE_KEY);
+			this.winStreakScore3BarText = new TextBarSequenceWrapper(winStreakScore3Bar, Font, winStreakScore3);
+			ScreenTextBars.Add(winStreakScore3BarText);
 
 			// Arms the first drop, so nothing falls during the first 2 to 10 seconds on screen.
 			Random random = new Random();
