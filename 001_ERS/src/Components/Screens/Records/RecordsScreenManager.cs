@@ -258,14 +258,14 @@ namespace ERS.Components.Screens.Records {
 					Random random = new Random((int)DateTime.Now.Ticks);
 					// The value is 0 to 499. Players One, Two and Three each take a 100-wide band,
 					// which is 20% each. Four takes the remaining 200, which is 40%.
-					int index = random.Next(0, 500);
-					if(index < 100) {
+					int randValue = random.Next(0, 500);
+					if(randValue < 100) {
 						this.ratIndex = PlayerIndex.One;
 					}
-					else if(index < 200) {
+					else if(randValue < 200) {
 						this.ratIndex = PlayerIndex.Two;
 					}
-					else if(index < 300) {
+					else if(randValue < 300) {
 						this.ratIndex = PlayerIndex.Three;
 					}
 					else {
@@ -305,9 +305,9 @@ namespace ERS.Components.Screens.Records {
 		/// and LoadContent fails.
 		/// </summary>
 		private string FormatTime(string time) {
-			int intTime = int.Parse(time);
-			int minutes = intTime / 60;
-			int seconds = intTime % 60;
+			int totalSeconds = int.Parse(time);
+			int minutes = totalSeconds / 60;
+			int seconds = totalSeconds % 60;
 			
 
 			// The quotient by 60 comes before "m" and the remainder comes before "s". For example,
