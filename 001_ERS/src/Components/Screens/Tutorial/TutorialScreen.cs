@@ -123,7 +123,7 @@ namespace ERS.Components.Screens.Tutorial
                     tutorialScreenManager.TransitionState = TransitionStateType.On;
                 }
             }
-            else if ((InputState.IsPush(virtualButtons.B)))
+            else if (InputState.IsPush(virtualButtons.B))
             {
                 GameData.Sound.PlaySoundEffect("PositiveSelection");
                 // B skips the remaining steps and leaves at once.
