@@ -15,8 +15,8 @@ using ERS.Components.Screens.Gameplay;
 namespace ERS.Components.Screens.Tutorial
 {
     /// <summary>
-    /// This screen drives the tutorial: it lays out the gameplay board and steps through scripted
-    /// card plays, one per call to UpdateNextStep.
+    /// This screen drives the tutorial: it lays out the gameplay board and steps through a scripted
+    /// demo, one step per call to UpdateNextStep.
     /// </summary>
     public class TutorialScreenManager : ScreenComponentManager
     {
@@ -194,8 +194,8 @@ namespace ERS.Components.Screens.Tutorial
 
             playerHands = new Dictionary<PlayerIndex, List<CardSequenceWrapper>>();
 
-            // Every player gets an empty hand, including players with no demo cards. This way the
-            // meter lookups in Update always find a key.
+            // Every player gets an empty hand before the demo cards are dealt. This way the meter
+            // lookups in Update always find a key.
             for (PlayerIndex playerIndex = PlayerIndex.One; playerIndex <= PlayerIndex.Four; playerIndex++)
             {
                 playerHands.Add(playerIndex, new List<CardSequenceWrapper>());
