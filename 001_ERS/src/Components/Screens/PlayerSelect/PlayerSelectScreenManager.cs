@@ -98,7 +98,7 @@ namespace ERS.Components.Screens.PlayerSelect
 
             // Set up the avatar component.
             GameData.Avatar.Active = true;
-            // Turns the avatar component on for this screen before any player joins.
+            // Switches the avatar layout to this screen before any player joins.
             GameData.Avatar.UpdateScreenType(ScreenType.PlayerSelect);
         }
 
