@@ -110,7 +110,7 @@ namespace ERS.Components.Screens.Trial
 
         private void UpdateToNextScreen(GameTime gameTime)
         {
-            // The title screen is given empty save data when none has been loaded yet.
+            // The title screen is given default save data when none has been loaded yet.
             if (GameData.SaveData == null)
             {
                 GameData.SaveData = new SaveData();
