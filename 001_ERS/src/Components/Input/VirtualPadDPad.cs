@@ -72,7 +72,7 @@ namespace ERS.Components.Input
         public void SetPress(bool press)
         {
             // Applies the same pressed value to every direction at once. Individual directions
-            // cannot be set through this class.
+            // cannot be set through this method.
             this.up.SetPress(press);
             this.down.SetPress(press);
             this.left.SetPress(press);
