@@ -123,7 +123,7 @@ namespace ERS.Components {
         }
 
         /// <summary>
-        /// Set the specified global variable.
+        /// Set the specified cue variable.
         /// </summary>
         /// <param name="cue">Cue in which to apply change.</param>
         /// <param name="name">Name of the variable.</param>
