@@ -27,7 +27,7 @@ namespace ERS.Components.Structure
         /// </summary>
         private ControlType controller = ControlType.Computer;
         /// <summary>
-        /// Controller set to player.
+        /// Whether a player or the computer controls this seat.
         /// </summary>
         public ControlType Controller
         {
@@ -36,7 +36,7 @@ namespace ERS.Components.Structure
         }
         private string gamertag = string.Empty;
         /// <summary>
-        /// Gamertag or computer.
+        /// Gamertag, or the default seat name.
         /// </summary>
         public string Gamertag
         {
@@ -131,7 +131,7 @@ namespace ERS.Components.Structure
             }
         }
         /// <summary>
-        /// Resets the ControlType to default.
+        /// Resets the player info to its defaults.
         /// </summary>
         public void Reset()
         {
