@@ -52,7 +52,7 @@ namespace ERS.Components.Screens.Options
         {
             // All sound effects are assumed to play through the XACT "Global" category, so one
             // SetVolume call scales every effect.
-            this.sfxCategory = GameData.Sound.AudioEngine.GetCategory("Global");
+            this.sfxCategory = GameData.Sound.AudioEngine.GetCategory(SoundComponent.SFX_AUDIO_CATEGORY);
         }
 
         public override void Initialize()
