@@ -483,7 +483,7 @@ namespace ERS.Components.Screens.Storage
 
             // If the file does not exist, write it to the
             // container before reading it.
-            if (!container.FileExists("ERS System File"))
+            if (!container.FileExists(SaveData.SAVE_FILE_NAME))
             {   
                 // Released before WriteSaveData, which opens the same container again itself.
                 container.Dispose();
@@ -495,7 +495,7 @@ namespace ERS.Components.Screens.Storage
             else
             {   
                 // Read file
-                Stream stream = container.OpenFile("ERS System File", FileMode.Open);
+                Stream stream = container.OpenFile(SaveData.SAVE_FILE_NAME, FileMode.Open);
                 try
                 {
                     // Replaces the default SaveData created above with the stored one.
@@ -567,14 +567,14 @@ namespace ERS.Components.Screens.Storage
                 asyncResult.AsyncWaitHandle.Close();
 
                 // The old file is deleted so CreateFile always starts from an empty file.
-                if (container.FileExists("ERS System File"))
+                if (container.FileExists(SaveData.SAVE_FILE_NAME))
                 {
-                    container.DeleteFile("ERS System File");
+                    container.DeleteFile(SaveData.SAVE_FILE_NAME);
                 }
 
                 // Write file
                 Stream stream = 
-                    container.CreateFile("ERS System File");
+                    container.CreateFile(SaveData.SAVE_FILE_NAME);
                 try
                 {
                     XmlSerializer serializer = new XmlSerializer(typeof(SaveData));
