@@ -37,7 +37,7 @@ namespace ERS.Components.Screens.Storage
         /// <summary>
         /// Save data container key.
         /// </summary>
-        private const string saveFileAsset = "Egyptian Rat Smash Save Data";
+        private const string saveContainerName = "Egyptian Rat Smash Save Data";
         #endregion
         #region Fields
         /// <summary>
@@ -469,7 +469,7 @@ namespace ERS.Components.Screens.Storage
             // Retrieve a save file container by its title
             IAsyncResult asyncResult = 
                 GameData.Storage.StorageDevice.BeginOpenContainer(
-                saveFileAsset, null, null);
+                saveContainerName, null, null);
 
             // Wait for the WaitHandle to become signaled.
             asyncResult.AsyncWaitHandle.WaitOne();
@@ -554,7 +554,7 @@ namespace ERS.Components.Screens.Storage
                 // Retrieve a save file container by its title
                 IAsyncResult asyncResult =
                     GameData.Storage.StorageDevice.BeginOpenContainer(
-                    saveFileAsset, null, null);
+                    saveContainerName, null, null);
                
                 // Wait for the WaitHandle to become signaled.
                 asyncResult.AsyncWaitHandle.WaitOne();                
