@@ -630,7 +630,7 @@ namespace ERS.Components.Screens.Storage
         {
             VirtualPadState virtualPad = GameData.Input.VirtualPadStates[index];
             VirtualPadButtons buttons = virtualPad.Buttons;
-            VirtualPadDPad left = virtualPad.ThumbSticks.Left;
+            VirtualPadDPad leftStick = virtualPad.ThumbSticks.Left;
             VirtualPadDPad dpad = virtualPad.DPad;
 
             if (InputState.IsPush(buttons.A))
@@ -652,7 +652,7 @@ namespace ERS.Components.Screens.Storage
                 // From the next frame, Update calls UpdateStorage instead of reading input.
                 selecting = true;
             }
-            else if (InputState.IsPush(dpad.Down, left.Down))
+            else if (InputState.IsPush(dpad.Down, leftStick.Down))
             {
                 // Down only moves from Yes to No. At No it just plays the other cursor cue.
                 if (selection == SelectionType.Yes)
@@ -668,7 +668,7 @@ namespace ERS.Components.Screens.Storage
                     GameData.Sound.PlaySoundEffect("CursorMove1");
                 }
             }
-            else if (InputState.IsPush(dpad.Up, left.Up))
+            else if (InputState.IsPush(dpad.Up, leftStick.Up))
             {
                 // Up only moves from No to Yes. At Yes it just plays the other cursor cue.
                 if (selection == SelectionType.No)
