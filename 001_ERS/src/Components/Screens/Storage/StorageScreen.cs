@@ -116,7 +116,7 @@ namespace ERS.Components.Screens.Storage
         bool activeIndexAlreadySet = false;
 
         /// <summary>
-        /// Flag for checking the result of the screen.
+        /// Flag for checking the result of the device selector.
         /// </summary>
         bool checkResult = false;
         #endregion
@@ -455,7 +455,7 @@ namespace ERS.Components.Screens.Storage
 
         
         /// <summary>
-        /// Reads save data. If it does not exists, first it writes one.
+        /// Reads save data. If it does not exist, it writes one instead.
         /// </summary>
         private void ReadSaveData()
         {
@@ -482,7 +482,7 @@ namespace ERS.Components.Screens.Storage
             asyncResult.AsyncWaitHandle.Close();
 
             // If the file does not exist, write it to the
-            // container before reading it.
+            // container instead of reading it.
             if (!container.FileExists(SaveData.SAVE_FILE_NAME))
             {   
                 // Released before WriteSaveData, which opens the same container again itself.
@@ -701,7 +701,7 @@ namespace ERS.Components.Screens.Storage
             Game.Components.Add(new TitleScreen(Game));
             #endregion
             #region Removing Old Components
-            // Remove removal components
+            // Remove old components
             Game.Components.Remove(this.storageScreenManager);
             Game.Components.Remove(this);
             #endregion
