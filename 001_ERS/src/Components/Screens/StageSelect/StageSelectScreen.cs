@@ -488,19 +488,19 @@ namespace ERS.Components.Screens.StageSelect
                 // games gives 4 stages, 1 to 4 games gives 5, 5 to 9 gives 6, 10 to 24 gives 7,
                 // and 25 or more gives 8. For example, 7 games played gives 8 - 1 - 1 = 6.
                 int maxStages = 8;
-                if (GameData.SaveData.GamesPlayed < 25)
+                if (GameData.SaveData.GamesPlayed < SaveData.EXTRA_STAGE_4_UNLOCK)
                 {
                     maxStages--;
                 }
-                if (GameData.SaveData.GamesPlayed < 10)
+                if (GameData.SaveData.GamesPlayed < SaveData.EXTRA_STAGE_3_UNLOCK)
                 {
                     maxStages--;
                 }
-                if (GameData.SaveData.GamesPlayed < 5)
+                if (GameData.SaveData.GamesPlayed < SaveData.EXTRA_STAGE_2_UNLOCK)
                 {
                     maxStages--;
                 }
-                if (GameData.SaveData.GamesPlayed < 1)
+                if (GameData.SaveData.GamesPlayed < SaveData.EXTRA_STAGE_1_UNLOCK)
                 {
                     maxStages--;
                 }
