@@ -429,7 +429,7 @@ namespace ERS.Components.Screens.StageSelect
                     // played the label reads "Complete 1 More Game(s) To Unlock!". The value is
                     // not clamped, so if GamesPlayed already passed 1 while the status is still 0,
                     // the label shows zero or a negative count.
-                    int gameCount = 1 - GameData.SaveData.GamesPlayed;
+                    int gameCount = SaveData.EXTRA_STAGE_1_UNLOCK - GameData.SaveData.GamesPlayed;
                     stageNameLabelText.ChangeText(UNLOCK_BEGIN_TEXT + gameCount + UNLOCK_END_TEXT);
                 }
                 else
@@ -454,7 +454,7 @@ namespace ERS.Components.Screens.StageSelect
                     // choice between this text and the stage name depends only on
                     // ExtraStage2Status, so the two values must be kept in step for the text to
                     // make sense.
-                    int gameCount = 5 - GameData.SaveData.GamesPlayed;
+                    int gameCount = SaveData.EXTRA_STAGE_2_UNLOCK - GameData.SaveData.GamesPlayed;
                     stageNameLabelText.ChangeText(UNLOCK_BEGIN_TEXT + gameCount + UNLOCK_END_TEXT);
                 }
                 else
@@ -476,7 +476,7 @@ namespace ERS.Components.Screens.StageSelect
                 {
                     // The Castle threshold is 10 games; with 4 games played this gives 6. The
                     // number is not clamped at zero.
-                    int gameCount = 10 - GameData.SaveData.GamesPlayed;
+                    int gameCount = SaveData.EXTRA_STAGE_3_UNLOCK - GameData.SaveData.GamesPlayed;
                     stageNameLabelText.ChangeText(UNLOCK_BEGIN_TEXT + gameCount + UNLOCK_END_TEXT);
                 }
                 else
@@ -498,7 +498,7 @@ namespace ERS.Components.Screens.StageSelect
                 {
                     // The Circus threshold is 25 games; with 24 games played the label reads
                     // "Complete 1 More Game(s) To Unlock!".
-                    int gameCount = 25 - GameData.SaveData.GamesPlayed;
+                    int gameCount = SaveData.EXTRA_STAGE_4_UNLOCK - GameData.SaveData.GamesPlayed;
                     stageNameLabelText.ChangeText(UNLOCK_BEGIN_TEXT + gameCount + UNLOCK_END_TEXT);
                 }
                 else
