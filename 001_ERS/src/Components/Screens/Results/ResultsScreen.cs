@@ -181,15 +181,15 @@ namespace ERS.Components.Screens.Results {
 
             if (GameData.Session.GameWinner() != null) {
             //Update Stage Statuses
-                if (GameData.SaveData.GamesPlayed >= 1 && GameData.SaveData.ExtraStage1Status == (int)StageStatusType.notUnlocked)
+                if (GameData.SaveData.GamesPlayed >= SaveData.EXTRA_STAGE_1_UNLOCK && GameData.SaveData.ExtraStage1Status == (int)StageStatusType.notUnlocked)
                     GameData.SaveData.ExtraStage1Status = (int)StageStatusType.unlocked;
                 // Unlocks only move notUnlocked to unlocked, so a stage already seen stays in its current
                 // state. With 12 games played, stages 1 to 3 unlock and stage 4 does not.
-                if (GameData.SaveData.GamesPlayed >= 5 && GameData.SaveData.ExtraStage2Status == (int)StageStatusType.notUnlocked)
+                if (GameData.SaveData.GamesPlayed >= SaveData.EXTRA_STAGE_2_UNLOCK && GameData.SaveData.ExtraStage2Status == (int)StageStatusType.notUnlocked)
                     GameData.SaveData.ExtraStage2Status = (int)StageStatusType.unlocked;
-                if (GameData.SaveData.GamesPlayed >= 10 && GameData.SaveData.ExtraStage3Status == (int)StageStatusType.notUnlocked)
+                if (GameData.SaveData.GamesPlayed >= SaveData.EXTRA_STAGE_3_UNLOCK && GameData.SaveData.ExtraStage3Status == (int)StageStatusType.notUnlocked)
                     GameData.SaveData.ExtraStage3Status = (int)StageStatusType.unlocked;
-                if (GameData.SaveData.GamesPlayed >= 25 && GameData.SaveData.ExtraStage4Status == (int)StageStatusType.notUnlocked)
+                if (GameData.SaveData.GamesPlayed >= SaveData.EXTRA_STAGE_4_UNLOCK && GameData.SaveData.ExtraStage4Status == (int)StageStatusType.notUnlocked)
                     GameData.SaveData.ExtraStage4Status = (int)StageStatusType.unlocked;
             //--------------------------------------------------
 
