@@ -16,8 +16,8 @@ namespace ERS.Components.Screens.Logo
     public class LogoScreenManager : ScreenComponentManager
     {
         #region Logo Asset
-        private const string LOGO_BAR_SEQUENCE_ASSET = "Sequences/Logo/Logo";
-        private const string LOGO_BAR_SEQUENCE_IDLE_KEY = "Logo";
+        private const string LOGO_SEQUENCE_ASSET = "Sequences/Logo/Logo";
+        private const string LOGO_SEQUENCE_LOGO_KEY = "Logo";
 
         #endregion
 
@@ -46,8 +46,8 @@ namespace ERS.Components.Screens.Logo
             // below.
             base.LoadContent();
 
-            this.logo = Game.Content.Load<SequenceEntity>(LOGO_BAR_SEQUENCE_ASSET);
-            this.logo.ChangeSequence(LOGO_BAR_SEQUENCE_IDLE_KEY);
+            this.logo = Game.Content.Load<SequenceEntity>(LOGO_SEQUENCE_ASSET);
+            this.logo.ChangeSequence(LOGO_SEQUENCE_LOGO_KEY);
 
             this.SequenceEntities.Add(logo);
 
