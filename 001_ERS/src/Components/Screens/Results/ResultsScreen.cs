@@ -15,7 +15,7 @@ using ObneRa;
 namespace ERS.Components.Screens.Results {
     /// <summary>
     /// The screen that displays the players info based on who won the game and if they had
-    /// a new time record for the level or a new win streak record for the game.
+    /// a new time record or a new win streak record for the game.
     /// </summary>
     public class ResultsScreen : DrawableGameComponent {
         /// <summary>
