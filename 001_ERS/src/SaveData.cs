@@ -12,13 +12,13 @@ namespace ERS
         public const int STAGE_UNLOCKED = 2;
 
         /// <summary>
-        /// Each value is the number of wins needed before the matching extra stage becomes
-        /// available.
+        /// Each value is the number of games played needed before the matching extra stage
+        /// becomes available.
         /// </summary>
-        public const int EXTRA_STAGE_1_UNLOCK = 1;  //  1 Win
-        public const int EXTRA_STAGE_2_UNLOCK = 5;  //  5 Wins
-        public const int EXTRA_STAGE_3_UNLOCK = 10;  // 10 Wins
-        public const int EXTRA_STAGE_4_UNLOCK = 25;  // 25 Wins
+        public const int EXTRA_STAGE_1_UNLOCK = 1;  //  1 Game
+        public const int EXTRA_STAGE_2_UNLOCK = 5;  //  5 Games
+        public const int EXTRA_STAGE_3_UNLOCK = 10;  // 10 Games
+        public const int EXTRA_STAGE_4_UNLOCK = 25;  // 25 Games
 
         private int bgmVolume;
         private int sfxVolume;
