@@ -1,7 +1,7 @@
 namespace ERS.Components.Entity
 {
     /// <summary>
-    /// An enum of bracket types for a <see cref="BracketAnimation"/>.
+    /// An enum of bracket types for a <see cref="SelectionBracketEntity"/>.
     /// </summary>
     public enum BracketType
     {

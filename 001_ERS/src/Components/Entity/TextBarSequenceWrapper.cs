@@ -7,7 +7,7 @@ using System.Linq;
 namespace ERS.Components.Entity
 {
     /// <summary>
-    /// A class which hold the animation sequences needed for a <see cref="TextBar"/>.
+    /// A class which holds the animation sequences needed for a text bar.
     /// </summary>
     public class TextBarSequenceWrapper
     {
