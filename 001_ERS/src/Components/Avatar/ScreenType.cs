@@ -1,7 +1,7 @@
 namespace ERS.Components.Avatar
 {
     /// <summary>
-    /// An enum which holds the types of avatars.
+    /// An enum which holds the visibility states of an avatar.
     /// </summary>
     public enum AvatarStateType
     {
