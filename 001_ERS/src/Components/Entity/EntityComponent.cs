@@ -431,9 +431,9 @@ namespace ERS.Components.Entity
             if ((texture == null) || (texture.IsDisposed))
                 return;
 
-            // The origin is added here and Draw subtracts it again, so rotation and scale pivot on
-            // the origin while interpolatedPosition stays the unrotated top-left. Rotation is kept
-            // in degrees and converted only here.
+            // The origin is added here and SpriteBatch.Draw subtracts it again, so rotation and
+            // scale pivot on the origin while interpolatedPosition stays the unrotated top-left.
+            // Rotation is kept in degrees and converted only here.
             var position = new Vector2(interpolatedPosition.X + interpolatedOrigin.X,
                               interpolatedPosition.Y + interpolatedOrigin.Y);
 
