@@ -400,7 +400,7 @@ namespace ObneRa {
             }
             else {
                 for (int i = 0; i < Clones; ++i) {
-                    Vector2 objectPosition2 = new Vector2(
+                    Vector2 clonePosition = new Vector2(
                         InterpolatedPosition.X + InterpolatedOrigin.X + (i * CloneOffset.X),
                         InterpolatedPosition.Y + InterpolatedOrigin.Y + (i * CloneOffset.Y));
 
@@ -409,7 +409,7 @@ namespace ObneRa {
                     float newDepth = Depth - (i * 0.0001f);
 
                     batch.Draw(Texture,
-                            objectPosition2,
+                            clonePosition,
                             TextureRectangle,
                             InterpolatedColor,
                             MathHelper.ToRadians(InterpolatedRotation),//rotation
